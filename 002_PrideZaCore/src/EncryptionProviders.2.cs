@@ -1,0 +1,8 @@
+namespace PrideZa.Core
+{
+    public enum EncryptionProviders
+    {
+        None,
+        Aes256
+    } 
+}

@@ -1,0 +1,7 @@
+namespace PrideZa.Core
+{
+    public interface ICoreConfiguration
+    {
+        string Language { get; set; }
+    }
+}

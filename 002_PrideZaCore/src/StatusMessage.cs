@@ -1,0 +1,4 @@
+namespace PrideZa.Core
+{
+    public delegate void StatusChangedEventHandler(StatusMessage message);
+}
