@@ -58,6 +58,11 @@ namespace PrideZa.Core
         /// Optional notes.
         /// </summary>
         public virtual string Notes { get; set; }
+
+        /// <summary>
+        /// Auto-type commands.
+        /// </summary>
+        public virtual AutoType.AutoTypeConfiguration AutoTypeConfig { get; set; }
         #endregion
 
         /// <summary>
@@ -70,6 +75,7 @@ namespace PrideZa.Core
             Fields = new List<IField>();
             ID = Utils.GenID(true);
             Icon = string.Empty;
+            AutoTypeConfig = new AutoType.AutoTypeConfiguration();
         }
 
         /// <summary>
@@ -86,6 +92,7 @@ namespace PrideZa.Core
                 Modified = this.Modified,
                 Name = this.Name,
                 Notes = this.Notes,
+                AutoTypeConfig = new AutoType.AutoTypeConfiguration(this.AutoTypeConfig.ToString()),
                 ParentID = this.ParentID,
                 Template = this.Template.Clone()
             };

@@ -14,7 +14,10 @@ namespace PrideZa.Core
             Auto,
             XML,
             SQLite,
-            Legacy
+            Legacy,
+            KeepassXml,
+            CsvFile,
+            HtmlFile
         }
 
         [Flags]

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Text;
 
 using Org.BouncyCastle.Crypto;
@@ -47,6 +48,17 @@ namespace PrideZa.Core
         {
             if (value == null) return null;
             return Encrypt(Encoding.UTF8.GetBytes(value));
+        }
+
+        /// <summary>
+        /// Encrypts the invariant string form of the given value.
+        /// </summary>
+        /// <param name="value">A value, or null.</param>
+        /// <returns>The encrypted string form, or null.</returns>
+        public virtual byte[] EncryptObject(object value)
+        {
+            if (value == null) return null;
+            return EncryptString(Convert.ToString(value, CultureInfo.InvariantCulture));
         }
 
         /// <summary>
@@ -132,6 +144,11 @@ namespace PrideZa.Core
         /// </summary>
         private byte[] _key;
 
+        /// <summary>
+        /// Passphrase as it was set.
+        /// </summary>
+        private string _passphrase;
+
         public override EncryptionProviders EncryptionType
         {
             get { return EncryptionProviders.Aes256; }
@@ -144,19 +161,13 @@ namespace PrideZa.Core
         {
             get
             {
-                if (_key != null)
-                {
-                    return Encoding.UTF8.GetString(_key, 0, _key.Length);
-                }
-                else
-                {
-                    return null;
-                }
+                return _passphrase;
             }
             set
             {
+                _passphrase = value;
                 _key = Encoding.UTF8.GetBytes(value ?? string.Empty);
-                if (_key.Length != 128 && _key.Length != 192 && _key.Length != 256)
+                if (_key.Length != 128 / 8 && _key.Length != 192 / 8 && _key.Length != 256 / 8)
                 {
                     Array.Resize(ref _key, 128 / 8);
                 }

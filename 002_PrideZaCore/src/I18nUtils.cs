@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Resources;
 using PrideZa.Core.Properties;
 
@@ -7,6 +8,15 @@ namespace PrideZa.Core
 	{
 		private static ResourceManager resStrings = Strings.ResourceManager;
 		private static ResourceManager resErrors = Errors.ResourceManager;
+		private static ResourceManager resDeviceSync = DeviceSync.ResourceManager;
+
+		/// <summary>
+		/// The configured language, or null for the current UI culture.
+		/// </summary>
+		private static CultureInfo Culture
+		{
+			get { return string.IsNullOrEmpty(CoreConfigurationManager.Language) ? null : new CultureInfo(CoreConfigurationManager.Language); }
+		}
 
 		public static string GetString(string bundle, string key)
 		{
@@ -14,10 +24,13 @@ namespace PrideZa.Core
 			switch (bundle)
 			{
 				case "Strings":
-					value = resStrings.GetString(key);
+					value = resStrings.GetString(key, Culture);
 					break;
 				case "Errors":
-					value = resErrors.GetString(key);
+					value = resErrors.GetString(key, Culture);
+					break;
+				case "DeviceSync":
+					value = resDeviceSync.GetString(key, Culture);
 					break;
 			}
 			return value;
@@ -25,16 +38,7 @@ namespace PrideZa.Core
 
 		public static string GetString(string bundle, string key, params string[] formatArguments)
 		{
-			string value = string.Empty;
-			switch (bundle)
-			{
-				case "Strings":
-					value = resStrings.GetString(key);
-					break;
-				case "Errors":
-					value = resErrors.GetString(key);
-					break;
-			}
+			string value = GetString(bundle, key);
 			string formattedString = string.Format(value, formatArguments);
 			return formattedString;
 		}

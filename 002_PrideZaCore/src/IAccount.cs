@@ -13,6 +13,8 @@ namespace PrideZa.Core
 
         string Notes { get; set; }
 
+        AutoType.AutoTypeConfiguration AutoTypeConfig { get; set; }
+
         /// <summary>
         /// Derives the template from an account.  
         /// 

@@ -9,6 +9,7 @@ namespace PrideZa.Core
         byte[] Encrypt(byte[] input);
         byte[] Decrypt(byte[] input);
         byte[] EncryptString(string input);
+        byte[] EncryptObject(object input);
         string DecryptString(byte[] input); 
     }
 }

@@ -8,6 +8,7 @@ namespace PrideZa.Core
     {
         private byte[] _key;
         private byte[] _iv;
+        private string _passphrase;
 
         public override EncryptionProviders EncryptionType
         {
@@ -17,13 +18,11 @@ namespace PrideZa.Core
         {
             get
             {
-                if (_key != null)
-                    return Encoding.UTF8.GetString(_key, 0, _key.Length);
-                else
-                    return null;
+                return _passphrase;
             }
             set
             {
+                _passphrase = value;
                 MD5 md = new MD5CryptoServiceProvider();
                 _key = md.ComputeHash(Encoding.UTF8.GetBytes(value ?? string.Empty));
             }

@@ -1,8 +1,12 @@
 using System;
+using System.Collections.Generic;
+using System.Drawing;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Security.Cryptography;
+using System.Windows.Forms;
 
 namespace PrideZa.Core
 {
@@ -12,7 +16,7 @@ namespace PrideZa.Core
 
 		public static DateTime RetrieveLinkerTimestamp()
 		{
-			string filePath = Assembly.GetCallingAssembly().GetName().CodeBase;
+			string filePath = Assembly.GetCallingAssembly().Location;
 			byte[] b = new byte[2048];
 			Stream s = null;
 			try
@@ -33,6 +37,61 @@ namespace PrideZa.Core
 			dt = dt.AddHours(TimeZone.CurrentTimeZone.GetUtcOffset(dt).Hours);
 			return dt;
 		} 
+
+        /// <summary>
+        /// Generates a new unique identifier.
+        /// </summary>
+        /// <param name="withDashes">Whether the identifier keeps the dashes of a GUID.</param>
+        public static string GenID(bool withDashes)
+        {
+            return Guid.NewGuid().ToString(withDashes ? "D" : "N");
+        }
+
+        /// <summary>
+        /// The absolute folder of the running program.
+        /// </summary>
+        public static string GetApplicationPath()
+        {
+            return Path.GetFullPath(AppDomain.CurrentDomain.BaseDirectory);
+        }
+
+        /// <summary>
+        /// Returns name if no existing name matches it, otherwise the first free "name (n)".
+        /// </summary>
+        public static string GetNextAvailableName(string name, IEnumerable<string> existingNames)
+        {
+            var names = new HashSet<string>(existingNames.Where(n => n != null), StringComparer.InvariantCultureIgnoreCase);
+            string candidate = name;
+            for (int i = 2; names.Contains(candidate); i++)
+            {
+                candidate = string.Format("{0} ({1})", name, i);
+            }
+            return candidate;
+        }
+
+        /// <summary>
+        /// Returns the height a label needs to show its text wrapped to its width: the number of
+        /// lines, at least one, times the font height.
+        /// </summary>
+        public static int EnlargeLabelToText(Graphics gfx, Label label, int fontHeight)
+        {
+            SizeF size = gfx.MeasureString(label.Text, label.Font, label.Width);
+            int lines = Math.Max(1, (int)Math.Ceiling(size.Height / fontHeight));
+            return lines * fontHeight;
+        }
+
+        /// <summary>
+        /// Shrinks the label's font until its text fits the label's width.
+        /// </summary>
+        public static void FitFontSizeToLabel(Graphics gfx, Label label)
+        {
+            Font font = label.Font;
+            while (font.Size > 1 && gfx.MeasureString(label.Text, font).Width > label.Width)
+            {
+                font = new Font(font.FontFamily, font.Size - 1, font.Style);
+            }
+            label.Font = font;
+        }
 
         public static string GetISO3166(CultureInfo info)
         {

@@ -43,7 +43,7 @@ namespace PrideZa.Core
                 // Group 0 is the whole match, which is why the field list starts with "source" and
                 // has 14 entries.
                 for (int i = 0; i < 14; i++) {
-                    Group group = m.Groups[i];
+                    System.Text.RegularExpressions.Group group = m.Groups[i];
                     
                     if (group.Success)
                     {                        

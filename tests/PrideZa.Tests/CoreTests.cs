@@ -1,0 +1,157 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using PrideZa.Core;
+using PrideZa.Core.AutoType;
+using Xunit;
+
+namespace PrideZa.Tests
+{
+    public class CoreTests
+    {
+        [Fact]
+        public void AccountXmlRoundTripKeepsFieldsMetaAndNotes()
+        {
+            var account = new AccountBase { Name = "Bank <&> \"x\"", Notes = "line1\nline2", Icon = "key", ParentID = "g1", Template = new TemplateBase { ID = "t1" } };
+            account.Fields.Add(new FieldBase { Name = "PIN", Value = "1234", Meta = FieldMetaData.Password | FieldMetaData.Phone, SortIndex = 0 });
+
+            IAccount copy = AccountBase.FromXElement(account.ToXElement());
+
+            Assert.Equal(account.ID, copy.ID);
+            Assert.Equal(account.Name, copy.Name);
+            Assert.Equal(account.Notes, copy.Notes);
+            Assert.Equal("g1", copy.ParentID);
+            Assert.Equal("t1", copy.Template.ID);
+            Assert.Equal(FieldMetaData.Password | FieldMetaData.Phone, copy.Fields.Single().Meta);
+            Assert.Equal("1234", copy.Fields.Single().Value);
+        }
+
+        [Fact]
+        public void AccountXmlWithoutNotesOrParentReadsBackAsTopLevel()
+        {
+            IAccount copy = AccountBase.FromXElement(new AccountBase { Name = "a" }.ToXElement());
+
+            Assert.Null(copy.ParentID);
+            Assert.Equal(string.Empty, copy.Notes);
+        }
+
+        [Fact]
+        public void GroupAndTemplateXmlRoundTrips()
+        {
+            var group = new GroupBase { Name = "Mail & Web", Icon = "folder_closed", ParentID = "p" };
+            IGroup groupCopy = GroupBase.FromXElement(group.ToXElement());
+            Assert.Equal(new[] { group.ID, group.Name, "p" }, new[] { groupCopy.ID, groupCopy.Name, groupCopy.ParentID });
+
+            var template = new TemplateBase { Name = "Web", CanUserEdit = true, ShowNotes = false };
+            template.Fields.Add(new FieldBase { Name = "URL", Meta = FieldMetaData.Url });
+            ITemplate templateCopy = TemplateBase.FromXElement(template.ToXElement());
+            Assert.Equal(template.Name, templateCopy.Name);
+            Assert.False(templateCopy.ShowNotes);
+            Assert.Equal(FieldMetaData.Url, templateCopy.Fields.Single().Meta);
+        }
+
+        [Fact]
+        public void AutoTypeTextRoundTripsAndCloneKeepsIt()
+        {
+            const string text = "{Keys:user}\n{Keys:{TAB}}\n";
+            var account = new AccountBase { Template = new TemplateBase(), AutoTypeConfig = new AutoTypeConfiguration(text) };
+
+            Assert.Equal(2, account.AutoTypeConfig.Commands.Count);
+            Assert.Equal(text, account.Clone().AutoTypeConfig.ToString());
+            Assert.Equal("{Keys:plain}\n", new AutoTypeConfiguration("plain").ToString());
+            Assert.Empty(new AutoTypeConfiguration(null).Commands);
+        }
+
+        [Fact]
+        public void Aes256RoundTripAndWrongKey()
+        {
+            var service = new Aes256EncryptionService("secret");
+            byte[] encrypted = service.EncryptString("hello vault");
+
+            Assert.Equal("secret", service.EncryptionKey);
+            Assert.Equal("hello vault", new Aes256EncryptionService("secret").DecryptString(encrypted).TrimEnd('\0'));
+            Assert.NotEqual("hello vault", new Aes256EncryptionService("other").DecryptString(encrypted).TrimEnd('\0'));
+            Assert.Equal("42", service.DecryptString(service.EncryptObject(42)).TrimEnd('\0'));
+            Assert.Null(service.EncryptObject(null));
+        }
+
+        [Fact]
+        public void Aes256UsesAKeyOfAesLengthAsItIs()
+        {
+            string key32 = new string('a', 31) + "b";
+            byte[] data = Encoding.UTF8.GetBytes("0123456789abcdef");
+
+            // A 32-byte key is used whole; a longer one is cut to its first 16 bytes.
+            Assert.NotEqual(new Aes256EncryptionService(key32).Encrypt(data), new Aes256EncryptionService(key32 + "x").Encrypt(data));
+        }
+
+        [Fact]
+        public void LegacyEncryptionRoundTrip()
+        {
+            byte[] iv = new byte[16];
+            new Random(1).NextBytes(iv);
+            var service = new LegacyEncryptionService("pass", iv);
+
+            byte[] encrypted = service.EncryptString("legacy text");
+
+            Assert.Equal("pass", service.EncryptionKey);
+            Assert.Equal("legacy text", new LegacyEncryptionService("pass", iv).DecryptString(encrypted));
+        }
+
+        [Fact]
+        public void ArrangeGroupsBuildsTreeAndPutsRootAccountsLast()
+        {
+            var root = new GroupBase { ID = "r", Name = "Root" };
+            var child = new GroupBase { ID = "c", Name = "Child", ParentID = "r" };
+            var inChild = new AccountBase { Name = "in child", ParentID = "c" };
+            var atTop = new AccountBase { Name = "top" };
+
+            List<INestable> arranged = PrideZaBLL.ArrangeGroups(new IGroup[] { root, child }, new IAccount[] { inChild, atTop }).ToList();
+
+            Assert.Equal(new INestable[] { root, atTop }, arranged);
+            Assert.Same(child, root.Groups.Single());
+            Assert.Same(inChild, child.Accounts.Single());
+        }
+
+        [Fact]
+        public void WildcardUrlMatchesSubDomainOnly()
+        {
+            var wildcard = new WildcardUrl("http://*.example.com/");
+
+            Assert.True(wildcard.Matches("http://www.example.com/login?x=1"));
+            Assert.False(wildcard.Matches("http://www.example.org/login"));
+        }
+
+        [Fact]
+        public void SortedCollectionComparerReportsEachSide()
+        {
+            var left = new List<int>();
+            var right = new List<int>();
+            var both = new List<int>();
+
+            SortedCollectionComparer.CompareSortedCollections(new[] { 1, 2, 4 }, new[] { 2, 3, 4, 5 }, Comparer<int>.Default, left.Add, right.Add, (l, r) => both.Add(l));
+
+            Assert.Equal(new[] { 1 }, left);
+            Assert.Equal(new[] { 3, 5 }, right);
+            Assert.Equal(new[] { 2, 4 }, both);
+        }
+
+        [Fact]
+        public void I18nUtilsReadsEachBundleAndFormats()
+        {
+            Assert.False(string.IsNullOrEmpty(I18nUtils.GetString("Strings", "Add")));
+            Assert.False(string.IsNullOrEmpty(I18nUtils.GetString("Errors", "PasswordBlank")));
+            Assert.False(string.IsNullOrEmpty(I18nUtils.GetString("DeviceSync", "LCMobileVersionTooLow", "1.0")));
+            Assert.Contains("Mail", I18nUtils.GetString("Strings", "TemplateFmt", "Mail"));
+        }
+
+        [Fact]
+        public void ConstantsAndUtilsWork()
+        {
+            Assert.NotNull(Constants.GetVersion());
+            Assert.True(System.IO.Path.IsPathRooted(Utils.GetApplicationPath()));
+            Assert.Equal("site (3)", Utils.GetNextAvailableName("site", new[] { "Site", "site (2)" }));
+        }
+    }
+}
