@@ -31,12 +31,12 @@ namespace PrideZa
 		}
 
 		/// <summary>
-		/// Sqlite is not among the listed types, so the parameterless constructor leaves no entry
+		/// SQLite is not among the listed types, so the parameterless constructor leaves no entry
 		/// selected.
 		/// </summary>
 		public static DependencyProperty FileTypeProperty =
 			DependencyProperty.Register("FileType", typeof (Constants.DataType), typeof (WinImport),
-			                            new PropertyMetadata(Constants.DataType.Sqlite));
+			                            new PropertyMetadata(Constants.DataType.SQLite));
 
 		public string FileName
 		{
@@ -56,7 +56,7 @@ namespace PrideZa
 
 		public static DependencyProperty EncryptionAlgorithmProperty =
 			DependencyProperty.Register("EncryptionAlgorithm", typeof (EncryptionProviders), typeof (WinImport),
-			                            new PropertyMetadata(EncryptionProviders.Clear));
+			                            new PropertyMetadata(EncryptionProviders.None));
 
 		public WinImport()
 		{
@@ -66,7 +66,7 @@ namespace PrideZa
 			var fileTypeList = new Dictionary<Constants.DataType, string>
 			                   	{
 			                   		{Constants.DataType.Auto, I18nUtils.GetString("Strings", "Auto")},
-			                   		{Constants.DataType.Xml, I18nUtils.GetString("Strings", "LegacyXmlFile")},
+			                   		{Constants.DataType.XML, I18nUtils.GetString("Strings", "LegacyXmlFile")},
 			                   		{Constants.DataType.KeepassXml, "Keepass 2.x XML File"}
 			                   	};
 			lstType.ItemsSource = fileTypeList;
@@ -135,9 +135,9 @@ namespace PrideZa
 		private void lstType_SelectionChanged(object sender, SelectionChangedEventArgs e)
 		{
 			Constants.DataType curType = FileType;
-			// Every type change resets encryption to Clear and disables the encryption box,
+			// Every type change resets encryption to None and disables the encryption box,
 			// whatever type was picked.
-			EncryptionAlgorithm = EncryptionProviders.Clear;
+			EncryptionAlgorithm = EncryptionProviders.None;
 			cboEncryption.IsEnabled = false;
 		}
 	}

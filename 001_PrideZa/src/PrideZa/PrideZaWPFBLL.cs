@@ -85,7 +85,7 @@ namespace PrideZa {
         /// <returns>The lines of the key file.</returns>
         public static String[] GenerateDescriptor(IDbProvider provider) {
             String dbMode = provider.DatabaseType.ToString();
-            String encString = provider.Encryption.EncryptionAlgorithm.ToString();
+            String encString = provider.Encryption.EncryptionType.ToString();
             String encKey = provider.Encryption.EncryptionKey;
 
             String[] dbArguments = null;

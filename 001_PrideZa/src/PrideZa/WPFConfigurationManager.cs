@@ -80,9 +80,9 @@ namespace PrideZa
                     Core.Constants.DatabaseType databaseType;
                     // An unreadable database mode falls back to the SQLite PrideZa database.
                     try { databaseType = (Core.Constants.DatabaseType)Enum.Parse(typeof(Core.Constants.DatabaseType), Properties.Settings.Default.DatabaseMode, true); }
-                    catch { databaseType = Core.Constants.DatabaseType.PrideZaDatabase; }
+                    catch { databaseType = Core.Constants.DatabaseType.SQLite; }
 
-                    provider = PrideZa.DAL.DalConfigurationManager.GetProvider(databaseType, encryptionAlg, null, Properties.Settings.Default.DatabaseConnectionString);
+                    provider = PrideZa.DAL.DalConfigurationManager.GetProvider(Properties.Settings.Default.DatabaseConnectionString, databaseType, encryptionAlg, null);
                 }
             }
             else

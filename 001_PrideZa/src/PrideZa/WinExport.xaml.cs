@@ -4,7 +4,7 @@ using System.Windows.Input;
 using System.Collections.Generic;
 using System.Windows.Controls;
 using PrideZa.Core;
-using PrideZa.Core.Constants;
+using static PrideZa.Core.Constants;
 
 namespace PrideZa
 {
@@ -15,10 +15,10 @@ namespace PrideZa
     {
 
         /// <summary>
-        /// Default is XmlFile, so an export dialog opened without arguments starts on XML with
+        /// Default is XML, so an export dialog opened without arguments starts on XML with
         /// encryption enabled.
         /// </summary>
-        public static DependencyProperty FileTypeProperty = DependencyProperty.Register("FileType", typeof(PrideZa.Core.Constants.DataType), typeof(WinExport), new PropertyMetadata(PrideZa.Core.Constants.DataType.XmlFile));
+        public static DependencyProperty FileTypeProperty = DependencyProperty.Register("FileType", typeof(PrideZa.Core.Constants.DataType), typeof(WinExport), new PropertyMetadata(PrideZa.Core.Constants.DataType.XML));
 
         public PrideZa.Core.Constants.DataType FileType
         {
@@ -59,9 +59,9 @@ namespace PrideZa
 
             var types = new Dictionary<PrideZa.Core.Constants.DataType, string>()
             {
-                { PrideZa.Core.Constants.DataType.XmlFile, I18nUtils.GetString("Strings", "XmlFile") },
-                { PrideZa.Core.Constants.DataType.PrideZaDatabase, I18nUtils.GetString("Strings", "SQLiteDatabase") },
-                { PrideZa.Core.Constants.DataType.LegacyDatabase, I18nUtils.GetString("Strings", "LegacyDatabase") },
+                { PrideZa.Core.Constants.DataType.XML, I18nUtils.GetString("Strings", "XmlFile") },
+                { PrideZa.Core.Constants.DataType.SQLite, I18nUtils.GetString("Strings", "SQLiteDatabase") },
+                { PrideZa.Core.Constants.DataType.Legacy, I18nUtils.GetString("Strings", "LegacyDatabase") },
                 { PrideZa.Core.Constants.DataType.CsvFile, I18nUtils.GetString("Strings", "CsvFile") },
                 { PrideZa.Core.Constants.DataType.HtmlFile, I18nUtils.GetString("Strings", "HtmlFile") }
             };
@@ -132,12 +132,12 @@ namespace PrideZa
         private void lstType_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             // Only XML and the SQLite database let the user choose encryption. CSV and HTML are
-            // forced to None, and legacy databases are forced to Rijndael. Any unlisted type also
-            // gets Rijndael.
+            // forced to None, and legacy databases are forced to Aes256. Any unlisted type also
+            // gets Aes256.
             switch (FileType)
             {
-                case PrideZa.Core.Constants.DataType.XmlFile:
-                case PrideZa.Core.Constants.DataType.PrideZaDatabase:
+                case PrideZa.Core.Constants.DataType.XML:
+                case PrideZa.Core.Constants.DataType.SQLite:
                     this.cboEncryption.IsEnabled = true;
                     break;
                 case PrideZa.Core.Constants.DataType.HtmlFile:
@@ -147,12 +147,12 @@ namespace PrideZa
                     this.EncryptionAlgorithm = EncryptionProviders.None;
                     this.cboEncryption.IsEnabled = false;
                     break;
-                case PrideZa.Core.Constants.DataType.LegacyDatabase:
-                    this.EncryptionAlgorithm = EncryptionProviders.Rijndael;
+                case PrideZa.Core.Constants.DataType.Legacy:
+                    this.EncryptionAlgorithm = EncryptionProviders.Aes256;
                     this.cboEncryption.IsEnabled = false;
                     break;
                 default:
-                    this.EncryptionAlgorithm = EncryptionProviders.Rijndael;
+                    this.EncryptionAlgorithm = EncryptionProviders.Aes256;
                     this.cboEncryption.IsEnabled = false;
                     break;
             }
@@ -181,11 +181,11 @@ namespace PrideZa
 
             switch (FileType)
             {
-                case PrideZa.Core.Constants.DataType.PrideZaDatabase:
+                case PrideZa.Core.Constants.DataType.SQLite:
                     this.filenameChooser.DefaultExtension = ".lce";
                     this.filenameChooser.FilterIndex = 3;
                     break;
-                case PrideZa.Core.Constants.DataType.LegacyDatabase:
+                case PrideZa.Core.Constants.DataType.Legacy:
                     this.filenameChooser.DefaultExtension = ".lce";
                     this.filenameChooser.FilterIndex = 4;
                     break;
@@ -197,7 +197,7 @@ namespace PrideZa
                     this.filenameChooser.DefaultExtension = ".html";
                     this.filenameChooser.FilterIndex = 6;
                     break;
-                case PrideZa.Core.Constants.DataType.XmlFile:
+                case PrideZa.Core.Constants.DataType.XML:
                 default:
                     this.filenameChooser.FilterIndex = 2;
                     // XML uses the .xml extension only when unencrypted. Encrypted XML is saved as

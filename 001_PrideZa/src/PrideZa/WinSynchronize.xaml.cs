@@ -55,12 +55,12 @@ namespace PrideZa
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            _logger.Log(I18nUtils.GetString("DeviceSync", "WaitingForConn") + "...", StatusMessage.StatusMessageType.Subtitle);
+            _logger.Log(I18nUtils.GetString("DeviceSync", "WaitingForConn") + "...", StatusMessage.StatusMessageType.Status);
             // instantiate the device manager
             _man = new WindowsMobileDeviceManager();
             // register listeners for connection and disconnection events
             _man.DeviceConnected += new EventHandler<DeviceConnectionChangedEventArgs>(man_DeviceConnected);
-            _man.DeviceDisconnected += (s, dce) => _logger.Log(I18nUtils.GetString("DeviceSync", "DeviceDisconnected"), StatusMessage.StatusMessageType.Subtitle);
+            _man.DeviceDisconnected += (s, dce) => _logger.Log(I18nUtils.GetString("DeviceSync", "DeviceDisconnected"), StatusMessage.StatusMessageType.Status);
             // if a device is already connected, get its file paths
             if (_man.Devices.Count > 0)
             {
@@ -95,14 +95,14 @@ namespace PrideZa
             {
                 CEFileSystemInfo documents = CEFileSystemInfo.GetSpecialFolder(CESpecialFolder.Documents, device);
                 deviceDatabasePath = documents.FullName;
-                _logger.Log(I18nUtils.GetString("DeviceSync", "UsingDefaultPath"), StatusMessage.StatusMessageType.Subtitle);
+                _logger.Log(I18nUtils.GetString("DeviceSync", "UsingDefaultPath"), StatusMessage.StatusMessageType.Status);
             }
             if (deviceIconPath.Length == 0)
             {
                 CEFileSystemInfo personal = CEFileSystemInfo.GetSpecialFolder(CESpecialFolder.Personal, device);
                 string dir = personal.FullName;
                 deviceIconPath = System.IO.Path.Combine(dir, "Icons");
-                _logger.Log(I18nUtils.GetString("DeviceSync", "UsingDefaultIconPath"), StatusMessage.StatusMessageType.Subtitle);
+                _logger.Log(I18nUtils.GetString("DeviceSync", "UsingDefaultIconPath"), StatusMessage.StatusMessageType.Status);
             }
             // Device apps reporting a version below 1.6.1 disable all three sync buttons through
             // _versionValid.
@@ -305,7 +305,7 @@ namespace PrideZa
                 {
                     localStream.Write(buffer, 0, bytesRead);
                 }
-                _logger.Log(I18nUtils.GetString("DeviceSync", "CopiedRemoteDbTempFmt", info.FullName), StatusMessage.StatusMessageType.Subtitle);
+                _logger.Log(I18nUtils.GetString("DeviceSync", "CopiedRemoteDbTempFmt", info.FullName), StatusMessage.StatusMessageType.Status);
             }
             finally
             {
@@ -410,7 +410,7 @@ namespace PrideZa
                 {
                     // Per-file failures are logged with code 238 and the loop continues with the
                     // next icon.
-                    _logger.Log(I18nUtils.GetString("Errors", "ErrorCodeFmt", "238", iex.Message), StatusMessage.StatusMessageType.Subtitle);
+                    _logger.Log(I18nUtils.GetString("Errors", "ErrorCodeFmt", "238", iex.Message), StatusMessage.StatusMessageType.Status);
                 }
             }
         }
@@ -455,7 +455,7 @@ namespace PrideZa
                 {
                     // Per-file failures are logged with code 237 so one bad icon does not stop the
                     // rest.
-                    _logger.Log(I18nUtils.GetString("Errors", "ErrorCodeFmt", "237", iex.Message), StatusMessage.StatusMessageType.Subtitle);
+                    _logger.Log(I18nUtils.GetString("Errors", "ErrorCodeFmt", "237", iex.Message), StatusMessage.StatusMessageType.Status);
                 }
             }
         }

@@ -65,7 +65,8 @@ namespace Galrador.UI
                     Mode = BindingMode.TwoWay,
                     Converter = new StringToListConverter(),
                     ConverterParameter = "|",
-                    Path = new PropertyPath(string.Format("Default[{0}]", fp.PathHistoryKey))
+                    Source = Settings.Default,
+                    Path = new PropertyPath(string.Format("[{0}]", fp.PathHistoryKey))
                 };
                 fp.cboPath.SetBinding(ComboBox.ItemsSourceProperty, b);
             }
