@@ -28,7 +28,7 @@ namespace PrideZa.DAL
             // instead of aborting detection.
             try
             {
-                logger.Log("Trying SQLite provider (No encryption)...", StatusMessage.StatusMessageType.Debug);
+                logger.Log("Trying SQLite provider (No encryption)...", StatusMessage.StatusMessageType.Other);
                 sqliteProvider = new SQLiteProvider(filename, new NullEncryptionService());
                 if (sqliteProvider.CheckPassword())
                 {
@@ -49,7 +49,7 @@ namespace PrideZa.DAL
             SQLiteProvider sqliteAesProvider;
             try
             {
-                logger.Log("Trying SQLite provider (AES 256 encryption)...", StatusMessage.StatusMessageType.Debug);
+                logger.Log("Trying SQLite provider (AES 256 encryption)...", StatusMessage.StatusMessageType.Other);
                 sqliteAesProvider = new SQLiteProvider(filename, new Aes256EncryptionService(password));
                 if (sqliteAesProvider.CheckPassword())
                 {
@@ -68,7 +68,7 @@ namespace PrideZa.DAL
             XmlProvider xmlProvider;
             try
             {
-                logger.Log("Trying XML provider (No encryption)...", StatusMessage.StatusMessageType.Debug);
+                logger.Log("Trying XML provider (No encryption)...", StatusMessage.StatusMessageType.Other);
                 xmlProvider = new XmlProvider(filename, new NullEncryptionService());
                 if (xmlProvider.CheckPassword())
                 {
@@ -87,7 +87,7 @@ namespace PrideZa.DAL
             XmlProvider xmlAesProvider;
             try
             {
-                logger.Log("Trying XML provider (AES 256 encryption)...", StatusMessage.StatusMessageType.Debug);
+                logger.Log("Trying XML provider (AES 256 encryption)...", StatusMessage.StatusMessageType.Other);
                 xmlAesProvider = new XmlProvider(filename, new Aes256EncryptionService(password));
                 if (xmlAesProvider.CheckPassword())
                 {
@@ -106,7 +106,7 @@ namespace PrideZa.DAL
             LegacyProvider legacyProvider;
             try
             {
-                logger.Log("Trying PrideZa legacy provider...", StatusMessage.StatusMessageType.Debug);
+                logger.Log("Trying PrideZa legacy provider...", StatusMessage.StatusMessageType.Other);
                 // The legacy provider takes no key here; its CheckPassword uses whatever default
                 // key its encryption service has.
                 legacyProvider = new LegacyProvider(filename);
@@ -127,7 +127,7 @@ namespace PrideZa.DAL
             LegacyXMLParser parser;
             try
             {
-                logger.Log("Trying PrideZa legacy XML provider...", StatusMessage.StatusMessageType.Debug);
+                logger.Log("Trying PrideZa legacy XML provider...", StatusMessage.StatusMessageType.Other);
                 parser = new LegacyXMLParser(filename, logger);
                 // The last two readers are checked with CanLoadContents rather than CheckPassword,
                 // and they receive the logger.
@@ -148,7 +148,7 @@ namespace PrideZa.DAL
             Keepass2xParser keepass2x;
             try
             {
-                logger.Log("Trying Keepass 2.x XML File provider...", StatusMessage.StatusMessageType.Debug);
+                logger.Log("Trying Keepass 2.x XML File provider...", StatusMessage.StatusMessageType.Other);
                 keepass2x = new Keepass2xParser(filename, logger);
                 if (keepass2x.CanLoadContents())
                 {

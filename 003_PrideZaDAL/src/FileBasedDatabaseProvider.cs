@@ -1,6 +1,7 @@
 using PrideZa.Core;
-using PrideZa.Core.Constants;
+using static PrideZa.Core.Constants;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace PrideZa.DAL
 {
@@ -11,6 +12,8 @@ namespace PrideZa.DAL
     /// </summary>
     public abstract class FileBasedDatabaseProvider : FileBasedDatabase, IDbProvider, IReadOnlyDatabase
     {
+        protected ILogProvider _logger;
+
         public abstract IEncryptionService Encryption { get; }
 
         public abstract DatabaseType DatabaseType { get; }
@@ -70,13 +73,41 @@ namespace PrideZa.DAL
 
         public abstract void ChangePassword(string newPassword);
 
+        public abstract DatabaseContents ReadDatabase();
+
+        /// <summary>
+        /// Null and empty both select the top level.
+        /// </summary>
+        public KeyValuePair<IEnumerable<IGroup>, IEnumerable<IAccount>> GetItemsByParent(string parentId)
+        {
+            parentId = parentId ?? string.Empty;
+            return new KeyValuePair<IEnumerable<IGroup>, IEnumerable<IAccount>>(
+                GetGroups().Where(g => (g.ParentID ?? string.Empty) == parentId).ToList(),
+                GetAccounts().Where(a => (a.ParentID ?? string.Empty) == parentId).ToList());
+        }
+
+        public IAccount GetAccountByID(string accountId)
+        {
+            return GetAccounts().FirstOrDefault(a => a.ID == accountId);
+        }
+
+        public IGroup GetGroupByID(string groupId)
+        {
+            return GetGroups().FirstOrDefault(g => g.ID == groupId);
+        }
+
+        public ITemplate GetTemplateByID(string templateId)
+        {
+            return GetTemplates().FirstOrDefault(t => t.ID == templateId);
+        }
+
         /// <summary>
         /// Protected so only concrete providers construct it; the file name goes straight to the
-        /// base class and nothing else is set up here.
+        /// base class, and the logger discards messages until a subclass replaces it.
         /// </summary>
         protected FileBasedDatabaseProvider(string fileName) : base(fileName)
         {
-
+            _logger = new NullLogger();
         }
     }
 }

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using PrideZa.Core;
-using PrideZa.Core.Constants;
+using static PrideZa.Core.Constants;
 
 namespace PrideZa.DAL
 {
@@ -13,7 +13,9 @@ namespace PrideZa.DAL
         string FileName { get; set; }
         IEncryptionService Encryption { get; }
         DatabaseType DatabaseType { get; }
+        string FormattedName { get; }
         bool IsConnected { get; }
+        bool CanAttemptConnection { get; }
 
         /// <summary>
         /// True when the current password opens the database.
@@ -53,5 +55,6 @@ namespace PrideZa.DAL
         void CreateDatabase();
         void ClearDatabase();
         DatabaseContents ReadDatabase();
+        void ImportDatabase(DatabaseContents contents, ILogProvider logger);
     }
 }

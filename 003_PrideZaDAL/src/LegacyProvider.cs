@@ -227,9 +227,7 @@ namespace PrideZa.DAL
             IGroup groupToFind = null;
             foreach (var g in flattenedGroups)
             {
-                // The search runs on the passed-in group, not on g, so every pass of the loop
-                // gives the same result.
-                groupToFind = group.FindGroup(group.ID);
+                groupToFind = g.FindGroup(group.ID);
                 if (groupToFind != null)
                     break;
             }
@@ -431,7 +429,7 @@ namespace PrideZa.DAL
         /// </summary>
         public override Constants.DatabaseType DatabaseType
         {
-            get { return Constants.DatabaseType.PrideZaLegacy; }
+            get { return Constants.DatabaseType.Legacy; }
         }
 
         /// <summary>

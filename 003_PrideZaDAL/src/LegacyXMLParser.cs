@@ -120,7 +120,7 @@ namespace PrideZa.DAL
                             // settings instead of a visible field.
                             if (f.Name.Equals("autotype", StringComparison.InvariantCultureIgnoreCase))
                             {
-                                account.AutoTypeConfig = new AutoType.AutoTypeConfiguration(f.Value);
+                                account.AutoTypeConfig = new Core.AutoType.AutoTypeConfiguration(f.Value);
                             }
                             else
                             {
@@ -136,7 +136,7 @@ namespace PrideZa.DAL
                         }
                     }
 
-                    _logger.Log($"Parsed account '{account.Name}", StatusMessage.StatusMessageType.Verbose);
+                    _logger.Log($"Parsed account '{account.Name}", StatusMessage.StatusMessageType.Other);
                     contents.Accounts.Add(account);
                     
                 }
@@ -183,7 +183,7 @@ namespace PrideZa.DAL
                         }
                     }
 
-                    _logger.Log($"Parsed template '{template.Name}", StatusMessage.StatusMessageType.Verbose);
+                    _logger.Log($"Parsed template '{template.Name}", StatusMessage.StatusMessageType.Other);
                     contents.Templates.Add(template);
                 }
                 catch (Exception e)
@@ -219,26 +219,26 @@ namespace PrideZa.DAL
                 switch (fieldName[2])
                 {
                     case '*':
-                        field.Meta = FieldMetaData.Masked;
+                        field.Meta = FieldMetaData.Password;
                         cleanedName = fieldName.Substring(3);
                         break;
                     case 'u':
-                        field.Meta = FieldMetaData.URL;
+                        field.Meta = FieldMetaData.Url;
                         cleanedName = fieldName.Substring(3);
                         break;
                     case '#':
-                        field.Meta = FieldMetaData.Secure;
+                        field.Meta = FieldMetaData.Password;
                         cleanedName = fieldName.Substring(3);
                         break;
                     case '!':
-                        field.Meta = FieldMetaData.Normal;
+                        field.Meta = FieldMetaData.None;
                         cleanedName = fieldName.Substring(3);
                         break;
                     // A quote mark or any unknown marker keeps the whole text, prefix included, as
                     // the name.
                     case '"':
                     default:
-                        field.Meta = FieldMetaData.Normal;
+                        field.Meta = FieldMetaData.None;
                         cleanedName = fieldName;
                         break;
                 }

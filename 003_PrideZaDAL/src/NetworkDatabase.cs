@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using PrideZa.Core;
-using PrideZa.Core.Constants;
+using static PrideZa.Core.Constants;
 
 namespace PrideZa.DAL
 {
@@ -17,6 +17,7 @@ namespace PrideZa.DAL
         public abstract bool IsConnected { get; }
         public abstract bool CanAttemptConnection { get; }
         public abstract string ConnectionString { get; }
+        public abstract string FileName { get; set; }
         public NetworkDbCredentials Credentials { get; set; }
         protected ILogProvider _logger;
 
@@ -47,18 +48,22 @@ namespace PrideZa.DAL
         public abstract void DeleteAccount(string accountId);
         public abstract void DeleteAccounts(IEnumerable<string> accountIds);
         public abstract List<IAccount> GetAccounts();
+        public abstract IAccount GetAccountByID(string accountId);
 
         public abstract void AddGroups(IEnumerable<IGroup> groups, ILogProvider logger);
         public abstract void EditGroup(IGroup group);
         public abstract void DeleteGroup(IGroup group);
         public abstract void DeleteGroups(IEnumerable<string> groupIds);
         public abstract List<IGroup> GetGroups();
+        public abstract IGroup GetGroupByID(string groupId);
 
         public abstract void AddTemplates(IEnumerable<ITemplate> templates, ILogProvider logger);
         public abstract void EditTemplate(ITemplate template);
         public abstract void DeleteTemplate(string templateId);
         public abstract List<ITemplate> GetTemplates();
         public abstract List<ITemplate> GetTemplatesByName(string templateName);
+        public abstract ITemplate GetTemplateByID(string templateId);
+        public abstract KeyValuePair<IEnumerable<IGroup>, IEnumerable<IAccount>> GetItemsByParent(string parentId);
         
         public abstract void CreateDatabase();
         public abstract void ClearDatabase();

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using PrideZa.Core;
-using PrideZa.Core.Constants;
+using static PrideZa.Core.Constants;
 
 namespace PrideZa.DAL
 {
@@ -26,7 +26,11 @@ namespace PrideZa.DAL
         /// </summary>
         public DatabaseType DatabaseType => throw new System.NotImplementedException();
 
+        public string FormattedName => string.Empty;
+
         public bool IsConnected => false;
+
+        public bool CanAttemptConnection => false;
 
         public NullDbProvider()
         {
@@ -137,6 +141,10 @@ namespace PrideZa.DAL
         {
             // Returns null rather than empty contents.
             return null;
+        }
+
+        public void ImportDatabase(DatabaseContents contents, ILogProvider logger)
+        {
         }
     }
 }

@@ -1212,7 +1212,7 @@ namespace PrideZa.DAL
                     // the current key before it can match.
                     command.Parameters.AddWithValue("@name", _encryptionService.EncryptString("version"));
 
-                    SQLiteDataReader reader = command.ExecuteReader();
+                    using (SQLiteDataReader reader = command.ExecuteReader())
                     if (reader.Read())
                     {
                         var version = _encryptionService.DecryptString(GetBytes(0, reader));

@@ -11,7 +11,7 @@ namespace PrideZa.DAL
     /// <summary>
     /// A concrete PrideZa file data provider that uses an XML-based database.
     /// </summary>
-    public class XmlProvider : FileBasedDatabase, IDbProvider
+    public class XmlProvider : FileBasedDatabase, IDbProvider, IReadOnlyDatabase
     {
         private readonly IEncryptionService _encryptionService;
 
@@ -29,7 +29,17 @@ namespace PrideZa.DAL
         /// <value>The type of the database.</value>
         public Constants.DatabaseType DatabaseType
         {
-            get { return Constants.DatabaseType.Xml; }
+            get { return Constants.DatabaseType.XML; }
+        }
+
+        public string FormattedName
+        {
+            get { return string.Format("xml://{0}", Path.GetFullPath(FileName)); }
+        }
+
+        public bool CanAttemptConnection
+        {
+            get { return File.Exists(FileName); }
         }
 
         /// <summary>
@@ -88,9 +98,9 @@ namespace PrideZa.DAL
 
             List<IGroup> groups = new List<IGroup>();
 
-            // Convert.ToString turns a null id into an empty string, so null and empty both select
-            // items whose parentid element is empty (top-level items).
-            parentId = Convert.ToString(parentId);
+            // A null id becomes an empty string, so null and empty both select items whose
+            // parentid element is empty (top-level items).
+            parentId = parentId ?? string.Empty;
             foreach (var e in xGroups)
             {
                 try
@@ -284,7 +294,7 @@ namespace PrideZa.DAL
             IGroup actual = null;
             foreach (var proj in projected)
             {
-                actual = group.FindGroup(group.ID);
+                actual = ((IGroup)proj).FindGroup(group.ID);
                 if (actual != null)
                 {
                     break;
@@ -471,9 +481,12 @@ namespace PrideZa.DAL
                 if (!string.IsNullOrEmpty(fileContents))
                 {
                     // The text is trimmed of whitespace and then of NUL characters, which can pad
-                    // decrypted data, before parsing; the result is only used to prove the text is
-                    // valid XML.
-                    XDocument.Parse(fileContents.Trim().Trim(Convert.ToChar("\0")));
+                    // decrypted data, before parsing; it must be XML with the "prideza" root, so
+                    // other XML files are not taken for a vault.
+                    if (XDocument.Parse(fileContents.Trim().Trim(Convert.ToChar("\0"))).Element("prideza") == null)
+                    {
+                        return false;
+                    }
                 }
                 else
                 {
@@ -552,6 +565,18 @@ namespace PrideZa.DAL
             };
 
             return contents;
+        }
+
+        /// <summary>
+        /// Adds the items whose IDs are not stored yet, then saves once.
+        /// </summary>
+        public void ImportDatabase(DatabaseContents contents, ILogProvider logger)
+        {
+            var current = ReadDatabase();
+            current.Accounts.AddRange(contents.Accounts.Where(a => current.Accounts.All(c => c.ID != a.ID)).ToList());
+            current.Groups.AddRange(contents.Groups.Where(g => current.Groups.All(c => c.ID != g.ID)).ToList());
+            current.Templates.AddRange(contents.Templates.Where(t => current.Templates.All(c => c.ID != t.ID)).ToList());
+            SaveDatabase(current, logger);
         }
 
         /// <summary>
@@ -649,7 +674,7 @@ namespace PrideZa.DAL
                     logger.Log(ex.Message, true);
                 }
             }
-            logger.Log(string.Format("Read {0} accounts", count), StatusMessage.StatusMessageType.Debug);
+            logger.Log(string.Format("Read {0} accounts", count), StatusMessage.StatusMessageType.Other);
 
             count = 0;
             XElement templates = new XElement("templates");
@@ -666,7 +691,7 @@ namespace PrideZa.DAL
                     logger.Log(ex.Message, true);
                 }
             }
-            logger.Log(string.Format("Read {0} templates", count), StatusMessage.StatusMessageType.Debug);
+            logger.Log(string.Format("Read {0} templates", count), StatusMessage.StatusMessageType.Other);
 
             count = 0;
             XElement groups = new XElement("groups");
@@ -683,7 +708,7 @@ namespace PrideZa.DAL
                     logger.Log(ex.Message, true);
                 }
             }
-            logger.Log(string.Format("Read {0} groups", count), StatusMessage.StatusMessageType.Debug);
+            logger.Log(string.Format("Read {0} groups", count), StatusMessage.StatusMessageType.Other);
 
             return destinationDocument;
         }

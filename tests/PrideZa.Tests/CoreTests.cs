@@ -140,10 +140,10 @@ namespace PrideZa.Tests
         [Fact]
         public void I18nUtilsReadsEachBundleAndFormats()
         {
-            Assert.False(string.IsNullOrEmpty(I18nUtils.GetString("Strings", "Add")));
-            Assert.False(string.IsNullOrEmpty(I18nUtils.GetString("Errors", "PasswordBlank")));
-            Assert.False(string.IsNullOrEmpty(I18nUtils.GetString("DeviceSync", "LCMobileVersionTooLow", "1.0")));
-            Assert.Contains("Mail", I18nUtils.GetString("Strings", "TemplateFmt", "Mail"));
+            Assert.False(string.IsNullOrEmpty(Core.I18nUtils.GetString("Strings", "Add")));
+            Assert.False(string.IsNullOrEmpty(Core.I18nUtils.GetString("Errors", "PasswordBlank")));
+            Assert.False(string.IsNullOrEmpty(Core.I18nUtils.GetString("DeviceSync", "LCMobileVersionTooLow", "1.0")));
+            Assert.Contains("Mail", Core.I18nUtils.GetString("Strings", "TemplateFmt", "Mail"));
         }
 
         [Fact]
