@@ -98,7 +98,7 @@ namespace PrideZa.Firefox
 
         public void Stop()
         {
-            Logger.Log(new StatusMessage("Stopping server...", StatusMessage.StatusMessageType.Warning, true));
+            Logger.Log(new StatusMessage("Stopping server...", StatusMessage.StatusMessageType.Status, true));
 
             try { listener.Stop(); Logger.Log("Stopped"); }
             catch (Exception ex) { Logger.Log(string.Format("Error stopping Firefox server: {0}", ex.Message)); }
@@ -182,7 +182,7 @@ namespace PrideZa.Firefox
                     context.RequestBuffer.RequestBuilder.Replace((char)0x17, ' ');
                     context.RequestBuffer.ReceiveFinished = true;
 
-                    Logger.Log(string.Format("<-[{0}]-", context.RemoteIP) + string.Format(" ({0} chars)", context.RequestBuffer.RequestBuilder.Length), StatusMessage.StatusMessageType.Debug);
+                    Logger.Log(string.Format("<-[{0}]-", context.RemoteIP) + string.Format(" ({0} chars)", context.RequestBuffer.RequestBuilder.Length), StatusMessage.StatusMessageType.Other);
                 }
             }
         }
@@ -227,10 +227,10 @@ namespace PrideZa.Firefox
                 }
                 catch (Exception ex)
                 {
-                    responseData = "{\"error\":\"" + ex.Message + "\"}";
+                    responseData = new JObject { { "error", ex.Message } }.ToString();
                 }
 
-                Logger.Log(string.Format("  -[{0}]->", context.RemoteIP) + string.Format(" ({0} chars)", responseData.Length), StatusMessage.StatusMessageType.Trace);
+                Logger.Log(string.Format("  -[{0}]->", context.RemoteIP) + string.Format(" ({0} chars)", responseData.Length), StatusMessage.StatusMessageType.Other);
 
                 context.Socket.Send(System.Text.Encoding.UTF8.GetBytes(responseData));
 
@@ -449,7 +449,7 @@ namespace PrideZa.Firefox
                 {
                     Name = HttpUtility.UrlDecode(field.Name),
                     Value = HttpUtility.UrlDecode(field.Value),
-                    Meta = field.Name.ToLowerInvariant().Contains("pass") ? FieldMetaData.Protected : FieldMetaData.None,
+                    Meta = field.Name.ToLowerInvariant().Contains("pass") ? FieldMetaData.Password : FieldMetaData.None,
                     SortIndex = ++i
                 };
                 account.Fields.Add(a);
@@ -511,13 +511,14 @@ namespace PrideZa.Firefox
 
                         // Generate an account name
                         string acctName = Utils.GetNextAvailableName(stripURL(new Uri(url), true), cachedNames);
+                        cachedNames.Add(acctName);
 
                         var acct = new AccountBase { Template = _websiteTemplate, Name = acctName, ParentID = importGroup.ID, Icon = "network" };
                         int i = -1;
                         acct.Fields.Add(new FieldBase { Name = "URL", Value = HttpUtility.UrlDecode(account.Url), Meta = FieldMetaData.Url, SortIndex = ++i });
                         acct.Fields.Add(new FieldBase { Name = "Username", Value = HttpUtility.UrlDecode(account.UserName), Meta = FieldMetaData.None, SortIndex = ++i });
                         acct.Fields.Add(new FieldBase { Name = "Username Field", Value = HttpUtility.UrlDecode(account.UserNameID), Meta = FieldMetaData.None, SortIndex = ++i });
-                        acct.Fields.Add(new FieldBase { Name = "Password", Value = HttpUtility.UrlDecode(account.Password), Meta = FieldMetaData.Protected, SortIndex = ++i });
+                        acct.Fields.Add(new FieldBase { Name = "Password", Value = HttpUtility.UrlDecode(account.Password), Meta = FieldMetaData.Password, SortIndex = ++i });
                         acct.Fields.Add(new FieldBase { Name = "Password Field", Value = HttpUtility.UrlDecode(account.PasswordID), Meta = FieldMetaData.None, SortIndex = ++i });
                         accts.Add(acct);
                         imports++;
@@ -525,11 +526,11 @@ namespace PrideZa.Firefox
 
                     DalConfigurationManager.Provider.AddAccounts(accts, _logger);
 
-                    if (AccountAdded != null) { AccountAdded(this, accounts); }
+                    if (AccountAdded != null) { AccountAdded(this, accts); }
 
                     // Respond to the client
                     string responsesString = I18nUtils.GetString("Strings", "ExportedNumFmt", new string[] { imports.ToString() });
-                    _logger.Log(responsesString, StatusMessage.StatusMessageType.Info);
+                    _logger.Log(responsesString, StatusMessage.StatusMessageType.Status);
                     outputObject.Add("response", HttpUtility.UrlEncode(responsesString).Replace('+', ' '));
                 }
             }
@@ -611,7 +612,7 @@ namespace PrideZa.Firefox
             {
                 string response = "Connection: Close\r\n";
 
-                _logger.Log(string.Format("      -[{0}]->", context.RemoteIP) + response, StatusMessage.StatusMessageType.Trace);
+                _logger.Log(string.Format("      -[{0}]->", context.RemoteIP) + response, StatusMessage.StatusMessageType.Other);
 
                 context.Socket.Send(System.Text.Encoding.UTF8.GetBytes(response));
 
