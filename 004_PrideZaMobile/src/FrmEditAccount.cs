@@ -237,9 +237,8 @@ namespace PrideZa.Mobile
                     item.ImageIndex = entry.Value;
                     lstIcons.Items.Add(item);
 
-                    // Icon keys carry three extra trailing characters. A key "abc.xyz" matches
-                    // Account.Icon "abc", and SaveFields trims the same way.
-                    if (entry.Key.Substring(0, entry.Key.Length - 3) == Account.Icon)
+                    // Icon keys are the plain icon names that Account.Icon holds.
+                    if (entry.Key == Account.Icon)
                     {
                         item.Selected = true;
                     }
@@ -311,32 +310,27 @@ namespace PrideZa.Mobile
 
                     TextBox fieldValueBox = new TextBox();
 
-                    if (FieldBase.GetMetaState(field.Meta, FieldMetaData.Obfuscated))
+                    if (FieldBase.GetMetaState(field.Meta, FieldMetaData.None))
                     {
                         lblFieldName.Text = fieldName;
-                        btnContext = new ContextButton(FieldMetaData.Obfuscated) { Tag = field };
+                        btnContext = new ContextButton(FieldMetaData.None) { Tag = field };
                     }
 
-                    if (FieldBase.GetMetaState(field.Meta, FieldMetaData.Locked))
+                    if (FieldBase.GetMetaState(field.Meta, FieldMetaData.Password))
                     {
-                        btnContext = new ContextButton(FieldMetaData.Locked) { Tag = field };
+                        btnContext = new ContextButton(FieldMetaData.Password) { Tag = field };
                         fieldValueBox.BackColor = Color.LightSalmon;
                     }
 
-                    if (FieldBase.GetMetaState(field.Meta, FieldMetaData.PhoneNumber))
+                    if (FieldBase.GetMetaState(field.Meta, FieldMetaData.Phone))
                     {
-                        // The first three characters of the name are left off the label, so a
-                        // 10-character name shows its last 7. Names with this flag must be at
-                        // least three characters long.
-                        lblFieldName.Text = fieldName.Substring(3);
-                        btnContext = new ContextButton(FieldMetaData.PhoneNumber) { Tag = field };
+                        btnContext = new ContextButton(FieldMetaData.Phone) { Tag = field };
                         fieldValueBox.BackColor = Color.LightSkyBlue;
                     }
 
-                    if (FieldBase.GetMetaState(field.Meta, FieldMetaData.IsUrl))
+                    if (FieldBase.GetMetaState(field.Meta, FieldMetaData.Url))
                     {
-                        lblFieldName.Text = fieldName.Substring(3);
-                        btnContext = new ContextButton(FieldMetaData.IsUrl) { Tag = field };
+                        btnContext = new ContextButton(FieldMetaData.Url) { Tag = field };
                     }
 
                     lblFieldName.Height = Utils.EnlargeLabelToText(gfx, lblFieldName, fontHeight);
@@ -352,15 +346,15 @@ namespace PrideZa.Mobile
 
                         if (e.PhoneNumber)
                         {
-                            PrideZaBLL.ToggleMetaFlag(f, FieldMetaData.PhoneNumber);
+                            PrideZaBLL.ToggleMetaFlag(f, FieldMetaData.Phone);
                         }
                         else if (e.ObfuscateField)
                         {
-                            PrideZaBLL.ToggleMetaFlag(f, FieldMetaData.Locked);
+                            PrideZaBLL.ToggleMetaFlag(f, FieldMetaData.Password);
                         }
                         else if (e.IsUrl)
                         {
-                            PrideZaBLL.ToggleMetaFlag(f, FieldMetaData.IsUrl);
+                            PrideZaBLL.ToggleMetaFlag(f, FieldMetaData.Url);
                         }
                         else if (e.RenameField)
                         {
@@ -456,8 +450,7 @@ namespace PrideZa.Mobile
             // With no icon selected, the account keeps its current icon.
             if (lstIcons.SelectedIndices.Count > 0)
             {
-                string icon = lstIcons.Items[lstIcons.SelectedIndices[0]].Tag.ToString();
-                Account.Icon = icon.Substring(0, icon.Length - 3);
+                Account.Icon = lstIcons.Items[lstIcons.SelectedIndices[0]].Tag.ToString();
             }
         }
 

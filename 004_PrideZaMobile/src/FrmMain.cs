@@ -23,7 +23,7 @@ namespace PrideZa.Mobile
                 itmAbout.Click += (s, e) => ShowAbout();
                 itmOptions.Click += (s, e) => ShowOptions();
                 // The help page is looked up in the folder that holds this assembly.
-                itmHelp.Click += (s, e) => Process.Start(Path.Combine(Path.GetDirectoryName(GetType().Assembly.GetName().CodeBase), "prideza.htm"), null);
+                itmHelp.Click += (s, e) => Process.Start(Path.Combine(Path.GetDirectoryName(GetType().Assembly.Location), "prideza.htm"), null);
 
                 itmBack.Click += (s, e) =>
                     {
@@ -293,6 +293,7 @@ namespace PrideZa.Mobile
                     if (f.ShowDialog() != DialogResult.OK)
                     {
                         Application.Exit();
+                        return;
                     }
                 }
 

@@ -29,7 +29,9 @@ namespace PrideZa.Mobile
                 ddLanguage.Items.Add(language.Value);
             }
 
-            ddLanguage.SelectedItem = Constants.Languages[CoreConfigurationManager.Language];
+            string languageName;
+            Constants.Languages.TryGetValue(CoreConfigurationManager.Language ?? string.Empty, out languageName);
+            ddLanguage.SelectedItem = languageName;
 
             // If the current language's name is not in the list, nothing is selected, so the first
             // entry is used.

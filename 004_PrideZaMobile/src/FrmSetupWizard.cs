@@ -179,7 +179,7 @@ namespace PrideZa.Mobile
                     // An empty location stops the wizard before the setup step.
                     if (string.IsNullOrEmpty(txtDBLocation.Text))
                     {
-                        MessageBox.Show(I18nUtils.GetString("Errors", "PasswordsDontMatch"), I18nUtils.GetString("Errors", "Error"), MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1);
+                        MessageBox.Show(I18nUtils.GetString("Errors", "FilenameRequired"), I18nUtils.GetString("Errors", "Error"), MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1);
                         txtDBLocation.SelectAll();
                         txtDBLocation.Focus();
                         pnlDBLocation.BringToFront();

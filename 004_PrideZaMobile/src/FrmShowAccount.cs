@@ -191,7 +191,7 @@ namespace PrideZa.Mobile
 
                         Label lblFieldValue = new Label { Location = new Point(lblTypeValue.Left, newTop), Font = fieldValueFont, Text = fieldValue, Width = lblTypeValue.Width };
 
-                        if (field.Meta.GetMetaState(FieldMetaData.Hidden))
+                        if (FieldBase.GetMetaState(field.Meta, FieldMetaData.Password))
                         {
                             // Always six asterisks, so the mask does not reveal the value's
                             // length.
@@ -209,7 +209,7 @@ namespace PrideZa.Mobile
                             Controls.Add(btnShowHide);
                         }
 
-                        if (field.Meta.GetMetaState(FieldMetaData.Hidden))
+                        if (FieldBase.GetMetaState(field.Meta, FieldMetaData.Phone))
                         {
                             lblFieldValue.Width = lblTypeValue.Width - 18;
 

@@ -72,7 +72,7 @@ namespace PrideZa.Mobile
                 }
 
                 provider = DalConfigurationManager.GetProvider(settings.DBPath,
-                    Constants.DatabaseType.WinMobile,
+                    Constants.DatabaseType.XML,
                     encryptionType,
                     null);
             }
@@ -89,10 +89,8 @@ namespace PrideZa.Mobile
 
         private static string GetSettingsFilePath()
         {
-            // CodeBase is the assembly location, so Settings.xml always sits next to the program
-            // rather than in a user folder.
-            string location = Path.GetDirectoryName(Assembly.GetExecutingAssembly()
-                .GetName().CodeBase);
+            // Settings.xml always sits next to the program rather than in a user folder.
+            string location = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 
             string settingsFile = Path.Combine(location, "Settings.xml");
 

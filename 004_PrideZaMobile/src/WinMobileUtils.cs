@@ -56,7 +56,6 @@ namespace PrideZa.Mobile {
         try {
           Bitmap bmp = new Bitmap(kvp.Value);
           _templateImages.Images.Add(bmp);
-          bmp.Dispose();
           _iconMap.Add(kvp.Key, index + 2);
           index++;
         } catch (Exception ex) {

@@ -1,0 +1,303 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
+using Galrador;
+using PrideZa.Core;
+using PrideZa.DAL;
+using PrideZa.Mobile;
+using Xunit;
+
+namespace PrideZa.Tests
+{
+    // The phone app's account jobs, driven through FrmMain's own handlers; the modal dialogs they
+    // open are answered in turn by Drive.
+    [Collection("DalConfigurationManager")]
+    public class MobileAccountTests : IDisposable
+    {
+        private readonly string _dir = Path.Combine(Path.GetTempPath(), "macc-" + Guid.NewGuid().ToString("N"));
+        private readonly IGroup _group = new GroupBase { Name = "Mail" };
+        private readonly TemplateBase _web = new TemplateBase { Name = "Web", ShowNotes = true };
+        private readonly TemplateBase _book = new TemplateBase { Name = "Book" };
+        private FrmMain _main;
+
+        public MobileAccountTests()
+        {
+            Directory.CreateDirectory(_dir);
+            IDbProvider db = DalConfigurationManager.GetProvider(Path.Combine(_dir, "vault.xml"), Constants.DatabaseType.XML, EncryptionProviders.None, null);
+            DalConfigurationManager.Provider = db;
+            db.CreateDatabase();
+            _web.Fields.Add(new FieldBase { Name = "Login", SortIndex = 0 });
+            _web.Fields.Add(new FieldBase { Name = "Password", SortIndex = 1, Meta = FieldMetaData.Password });
+            _web.Fields.Add(new FieldBase { Name = "Site", SortIndex = 2 });
+            _book.Fields.Add(new FieldBase { Name = "Name", SortIndex = 0 });
+            _book.Fields.Add(new FieldBase { Name = "Number", SortIndex = 1 });
+            db.AddGroups(new[] { _group }, null);
+            db.AddTemplates(new ITemplate[] { _web, _book }, null);
+        }
+
+        public void Dispose()
+        {
+            if (_main != null)
+                _main.Dispose();
+            DalConfigurationManager.Provider = null;
+            try { Directory.Delete(_dir, true); } catch (IOException) { }
+        }
+
+        [Fact]
+        public void AddAccountInGroup()
+        {
+            FrmMain main = MainInGroup();
+            string icon = WinMobileUtils.IconMap.First(kv => kv.Value > 1).Key;
+
+            Drive(() => Call(main, "itmAddAccount_Click", null, EventArgs.Empty),
+                f =>
+                {
+                    Get<ComboBox>(f, "ddType").SelectedValue = _web.ID;
+                    var boxes = Get<Dictionary<string, TextBox>>(f, "textBoxMap");
+                    Assert.Equal(new[] { "Login", "Password", "Site" }, boxes.Keys.OrderBy(k => k));
+                    boxes["Login"].Text = "me";
+                    Get<TextBox>(f, "txtNotes").Text = "note";
+                    Get<TabControl>(f, "tbcAccount").SelectedIndex = 1;
+                    Get<ListView>(f, "lstIcons").Items.Cast<ListViewItem>().First(i => (string)i.Tag == icon).Selected = true;
+                    Get<MenuItem>(f, "itmSave").PerformClick();
+                    Assert.True(f.Visible);
+                    Get<TextBox>(f, "txtName").Text = "Webmail";
+                    Get<MenuItem>(f, "itmSave").PerformClick();
+                },
+                Reply(DialogResult.OK, "Error"));
+
+            IAccount saved = DalConfigurationManager.Provider.GetItemsByParent(_group.ID).Value.Single();
+            Assert.Equal("Webmail", saved.Name);
+            Assert.Equal("me", saved.Fields.Single(x => x.Name == "Login").Value);
+            Assert.Equal("note", saved.Notes);
+            Assert.Equal(icon, saved.Icon);
+            ListViewItem row = Get<ListView>(main, "lstAccounts").Items.Cast<ListViewItem>().Single(i => i.Text == "Webmail");
+            Assert.Equal(WinMobileUtils.IconMap[icon], row.ImageIndex);
+        }
+
+        [Fact]
+        public void ShowAccountMasksPeeksAndDials()
+        {
+            IAccount account = Store("Bank", new FieldBase { Name = "Login", Value = "me" },
+                new FieldBase { Name = "Password", Value = "s3cret", Meta = FieldMetaData.Password },
+                new FieldBase { Name = "Hotline", Value = "0123456", Meta = FieldMetaData.Phone });
+            string dialled = null;
+
+            Drive(() => Call(MainInGroup(), "ShowAccount", account),
+                f =>
+                {
+                    List<Label> labels = f.Controls.OfType<Label>().ToList();
+                    Assert.Contains(labels, l => l.Text == "me");
+                    Assert.Contains(labels, l => l.Text == "******");
+                    Assert.DoesNotContain(labels, l => l.Text == "s3cret");
+                    // One button a row: peek beside the hidden value, call beside the phone number.
+                    List<ImageButton> buttons = f.Controls.OfType<ImageButton>().OrderBy(b => b.Top).ToList();
+                    Assert.Equal(labels.Single(l => l.Text == "******").Top, buttons[0].Top);
+                    Assert.Equal(labels.Single(l => l.Text == "0123456").Top, buttons[1].Top);
+                    buttons[0].PerformClick();
+                    dialled = CaptureStdout(() => buttons[1].PerformClick());
+                    Get<MenuItem>(f, "itmBack").PerformClick();
+                },
+                box =>
+                {
+                    Assert.Equal("Password", box.Text);
+                    Assert.Contains(box.GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance), fi => fi.GetValue(box) as string == "s3cret");
+                    box.DialogResult = DialogResult.OK;
+                });
+
+            Assert.Equal("0123456", dialled.Trim());
+        }
+
+        [Fact]
+        public void EditAccountFields()
+        {
+            string icon = WinMobileUtils.IconMap.First(kv => kv.Value > 1).Key;
+            IAccount account = Store("Webmail", new FieldBase { Name = "Login", Value = "me" });
+            account.Icon = icon;
+            DalConfigurationManager.Provider.EditAccount(account);
+            FrmMain main = MainInGroup();
+            Select(main, "Webmail");
+
+            Drive(() => Call(main, "itmEdit_Click", null, EventArgs.Empty),
+                f =>
+                {
+                    Get<TabControl>(f, "tbcAccount").SelectedIndex = 1;
+                    Assert.Equal(icon, Get<ListView>(f, "lstIcons").SelectedItems[0].Tag);
+                    Get<ComboBox>(f, "ddType").SelectedValue = _book.ID;
+                    Assert.Equal(new[] { "Name", "Number" }, Get<Dictionary<string, TextBox>>(f, "textBoxMap").Keys.OrderBy(k => k));
+                    Get<MenuItem>(f, "itmAddField").PerformClick();
+                    Choose(f, "Number", 4);
+                    Choose(f, "Name", 5);
+                    Choose(f, "Mobile", 0);
+                    // A phone field's label shows its whole name.
+                    Assert.Contains(Get<TabControl>(f, "tbcAccount").TabPages[0].Controls.OfType<Label>(), l => l.Text == "Mobile");
+                    Choose(f, "Extra", 1);
+                    Choose(f, "Extra", 2);
+                    Get<Dictionary<string, TextBox>>(f, "textBoxMap")["Mobile"].Text = "555";
+                    Get<MenuItem>(f, "itmSave").PerformClick();
+                },
+                NameField("Extra"),
+                rename =>
+                {
+                    NameField("Extra")(rename);
+                    Assert.True(rename.Visible);
+                    NameField("Mobile")(rename);
+                },
+                Reply(DialogResult.OK, "Error"));
+
+            IAccount saved = DalConfigurationManager.Provider.GetAccountByID(account.ID);
+            Assert.Equal(_book.ID, saved.Template.ID);
+            Assert.Equal(new[] { "Extra", "Mobile" }, saved.Fields.Select(x => x.Name).OrderBy(n => n));
+            Assert.Equal(FieldMetaData.Password | FieldMetaData.Url, saved.Fields.Single(x => x.Name == "Extra").Meta);
+            IField mobile = saved.Fields.Single(x => x.Name == "Mobile");
+            Assert.Equal(FieldMetaData.Phone, mobile.Meta);
+            Assert.Equal("555", mobile.Value);
+        }
+
+        [Fact]
+        public void DeleteAccountAfterConfirmation()
+        {
+            IAccount account = Store("Old");
+            FrmMain main = MainInGroup();
+
+            Select(main, "Old");
+            Drive(() => Call(main, "itmDelete_Click", null, EventArgs.Empty), Reply(DialogResult.No, null));
+            Assert.NotNull(DalConfigurationManager.Provider.GetAccountByID(account.ID));
+
+            Select(main, "Old");
+            Drive(() => Call(main, "itmDelete_Click", null, EventArgs.Empty), Reply(DialogResult.Yes, null));
+            Assert.Null(DalConfigurationManager.Provider.GetAccountByID(account.ID));
+            Assert.DoesNotContain(Get<ListView>(main, "lstAccounts").Items.Cast<ListViewItem>(), i => i.Text == "Old");
+        }
+
+        private IAccount Store(string name, params IField[] fields)
+        {
+            var account = new AccountBase { Name = name, ParentID = _group.ID, Template = _web, Notes = "", Fields = fields.ToList() };
+            DalConfigurationManager.Provider.AddAccounts(new[] { account }, null);
+            return account;
+        }
+
+        private FrmMain MainInGroup()
+        {
+            _main = new FrmMain();
+            _main.Show();
+            Call(_main, "ShowGroup", _group.ID, false);
+            return _main;
+        }
+
+        private static void Select(FrmMain main, string name)
+        {
+            Get<ListView>(main, "lstAccounts").Items.Cast<ListViewItem>().Single(i => i.Text == name).Selected = true;
+        }
+
+        // Picks entry `item` of the context button beside field `field` (0 phone, 1 hidden, 2 URL,
+        // 4 rename, 5 delete).
+        private static void Choose(Form editor, string field, int item)
+        {
+            ContextButton button = Get<TabControl>(editor, "tbcAccount").TabPages[0].Controls.OfType<ContextButton>().Single(b => ((IField)b.Tag).Name == field);
+            Get<ContextMenu>(button, "menu").MenuItems[item].PerformClick();
+        }
+
+        private static Action<Form> NameField(string name)
+        {
+            return f =>
+            {
+                f.Controls.OfType<TextBox>().Single().Text = name;
+                f.Menu.MenuItems[1].PerformClick();
+            };
+        }
+
+        private static Action<Form> Reply(DialogResult answer, string caption)
+        {
+            return box =>
+            {
+                if (caption != null)
+                    Assert.Equal(Core.I18nUtils.GetString("Errors", caption), box.Text);
+                box.DialogResult = answer;
+            };
+        }
+
+        /// <summary>
+        /// Runs act; each modal dialog that opens meanwhile is handed to the next step. A failed step
+        /// cancels every dialog left open and is rethrown, so a broken job cannot hang the run.
+        /// </summary>
+        private static void Drive(Action act, params Action<Form>[] steps)
+        {
+            var seen = new List<Form>();
+            Exception failure = null;
+            using (var timer = new Timer { Interval = 50 })
+            {
+                timer.Tick += (s, e) =>
+                {
+                    foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible).ToList())
+                    {
+                        if (failure != null || seen.Count == steps.Length)
+                        {
+                            if (f.GetType().GetField("cancelDialog", BindingFlags.NonPublic | BindingFlags.Instance) != null)
+                                Set(f, "cancelDialog", true);
+                            f.DialogResult = DialogResult.Cancel;
+                        }
+                        else if (!seen.Contains(f))
+                        {
+                            Action<Form> step = steps[seen.Count];
+                            seen.Add(f);
+                            f.BeginInvoke((Action)(() =>
+                            {
+                                try { step(f); }
+                                catch (Exception ex) { failure = failure ?? ex; }
+                            }));
+                        }
+                    }
+                };
+                timer.Start();
+                act();
+            }
+            if (failure != null)
+                throw new Exception("Dialog step failed", failure);
+            Assert.Equal(steps.Length, seen.Count);
+        }
+
+        [DllImport("libc")]
+        private static extern int dup(int fd);
+
+        [DllImport("libc")]
+        private static extern int dup2(int fd, int fd2);
+
+        // The phone stand-in writes the dialled number to the process's standard output. Mono
+        // looks for it beside the assembly, which the runner runs from a shadow copy.
+        private string CaptureStdout(Action act)
+        {
+            string shadow = Path.Combine(Path.GetDirectoryName(typeof(FrmShowAccount).Assembly.Location), "libphone.so");
+            if (!File.Exists(shadow))
+                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "libphone.so"), shadow);
+            string file = Path.Combine(_dir, "stdout.txt");
+            int saved = dup(1);
+            using (var fs = new FileStream(file, FileMode.Create))
+            {
+                dup2((int)fs.SafeFileHandle.DangerousGetHandle(), 1);
+                try { act(); }
+                finally { dup2(saved, 1); }
+            }
+            return File.ReadAllText(file);
+        }
+
+        private static T Get<T>(object o, string name)
+        {
+            return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+        }
+
+        private static void Set(object o, string name, object value)
+        {
+            o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(o, value);
+        }
+
+        private static object Call(object o, string name, params object[] args)
+        {
+            return o.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
+        }
+    }
+}
