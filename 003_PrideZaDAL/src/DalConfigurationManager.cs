@@ -80,8 +80,28 @@ namespace PrideZa.DAL
                 encryptionService = new NullEncryptionService();
             }
 
-            // An XmlProvider is always returned; databaseType and password are not used here.
-            return new XmlProvider(databasePath, encryptionService);
+            // The type picks the store; XML and any other type give an XmlProvider.
+            IDbProvider provider;
+            switch (databaseType)
+            {
+                case Constants.DatabaseType.SQLite:
+                    provider = new SQLiteProvider(databasePath, encryptionService);
+                    break;
+                case Constants.DatabaseType.Legacy:
+                    provider = new LegacyProvider(databasePath);
+                    break;
+                default:
+                    provider = new XmlProvider(databasePath, encryptionService);
+                    break;
+            }
+
+            // A given password keys the provider, as the phone app's prompt does.
+            if (password != null)
+            {
+                provider.Encryption.EncryptionKey = password;
+            }
+
+            return provider;
         }
     }
 }

@@ -195,7 +195,6 @@ namespace PrideZa.DAL
                                               "Windows Serial", "__samp5", "pirate",
                                               new[]
                                                   {
-                                                      "Other",
                                                       "Microsoft",
                                                       "FCKGW-N0S3R-1ALS0-RRYM4-D3UP0",
                                                       "02/2006",
@@ -771,9 +770,7 @@ namespace PrideZa.DAL
                                                     }
                                         };
             
-            // Four fields. The serial number sample passes five values, so by position the first
-            // value goes to Company. The last value has no matching field and is dropped by
-            // CreateAccount.
+            // Four fields, filled by position from the serial number sample's four values.
             var softwareSerialNumber = new TemplateBase
                                            {
                                                Name = I18nUtils.GetString("Strings", "SerialNumber"),

@@ -146,8 +146,8 @@ namespace PrideZa.DAL
                 }
             }
 
-            // Group names were decoded once when they were read and are decoded again here.
-            contents.Groups = groups.Select(g => new GroupBase{ ID = g.Value, Name = g.Key.HtmlDecode()}).Cast<IGroup>().ToList();
+            // Group names were decoded once when they were read.
+            contents.Groups = groups.Select(g => new GroupBase{ ID = g.Value, Name = g.Key}).Cast<IGroup>().ToList();
 
             var templates = pwList.Elements("type");
 
@@ -248,9 +248,8 @@ namespace PrideZa.DAL
                 cleanedName = fieldName;
             }
 
-            // The name was decoded once already, so a name that still contains an entity after one
-            // pass is decoded a second time.
-            field.Name = cleanedName.HtmlDecode();
+            // The name was decoded once already.
+            field.Name = cleanedName;
             return field;
         }
     }

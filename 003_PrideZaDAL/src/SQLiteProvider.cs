@@ -1213,17 +1213,19 @@ namespace PrideZa.DAL
                     command.Parameters.AddWithValue("@name", _encryptionService.EncryptString("version"));
 
                     using (SQLiteDataReader reader = command.ExecuteReader())
-                    if (reader.Read())
                     {
-                        var version = _encryptionService.DecryptString(GetBytes(0, reader));
-                        _dbVersion = new Version(version);
-
-                        if(_dbVersion >= new Version("1.0.0.0"))
+                        if (reader.Read())
                         {
-                            ret = true;
-                            // Only success is cached here. A false result leaves _isConnected as
-                            // it was.
-                            _isConnected = true;
+                            var version = _encryptionService.DecryptString(GetBytes(0, reader));
+                            _dbVersion = new Version(version);
+
+                            if(_dbVersion >= new Version("1.0.0.0"))
+                            {
+                                ret = true;
+                                // Only success is cached here. A false result leaves _isConnected as
+                                // it was.
+                                _isConnected = true;
+                            }
                         }
                     }
                 }

@@ -308,6 +308,7 @@ namespace PrideZa.DAL
             // The IDs are taken from the tree found above, before anything is removed from the
             // flat list.
             contents.Groups.RemoveAll(g => groupIds.Contains(g.ID));
+            contents.Accounts.RemoveAll(a => groupIds.Contains(a.ParentID));
             SaveDatabase(contents, null);
         }
 
@@ -492,7 +493,7 @@ namespace PrideZa.DAL
                 {
                     // An empty file counts as a valid new database. The document built here is
                     // thrown away and nothing is written to disk.
-                    CreateDatabaseDocument(new DatabaseContents());
+                    CreateDatabaseDocument(new DatabaseContents(), new NullLogger());
                 }
 
                 // A success also updates the cached IsConnected value; a failure returns false
@@ -604,7 +605,7 @@ namespace PrideZa.DAL
                 else
                 {
                     // An empty file reads as an empty database with all three sections present.
-                    returnValue = CreateDatabaseDocument(new DatabaseContents());
+                    returnValue = CreateDatabaseDocument(new DatabaseContents(), new NullLogger());
                 }
             }
             catch (Exception ex)
@@ -638,12 +639,9 @@ namespace PrideZa.DAL
         /// Creates an XDocument that represents the underyling data source.
         /// </summary>
         /// <param name="contents">The contents.</param>
-        private static XDocument CreateDatabaseDocument(DatabaseContents contents)
+        /// <param name="logger">The logger.</param>
+        private static XDocument CreateDatabaseDocument(DatabaseContents contents, ILogProvider logger)
         {
-            // Logging here always goes to a NullLogger, so the counts and the per-item errors are
-            // discarded, and the logger passed to SaveDatabase never reaches this method.
-            ILogProvider logger = new NullLogger();
-
             // generate XDocument
             XDocument destinationDocument = new XDocument(
                 new XDeclaration("1.0", "UTF-8", "yes"));
@@ -725,7 +723,7 @@ namespace PrideZa.DAL
                 logger = new NullLogger();
             }
 
-            XDocument destination = CreateDatabaseDocument(contents);
+            XDocument destination = CreateDatabaseDocument(contents, logger);
 
             // encrypt contents of destination into bytes to save
             byte[] bytes = string.IsNullOrEmpty(_encryptionService.EncryptionKey) ?

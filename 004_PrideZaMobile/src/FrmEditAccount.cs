@@ -23,7 +23,7 @@ namespace PrideZa.Mobile
         TextBox txtNotes;
 
         IList<IGroup> groups;
-        IEnumerable<ITemplate> templates;
+        List<ITemplate> templates;
 
         BindingSource bsGroups, bsTemplates;
         bool cancelDialog, editing;
@@ -72,15 +72,16 @@ namespace PrideZa.Mobile
                 this.DialogResult = DialogResult.Cancel;
             };
 
-            // Unless Cancel was chosen, the form can only close with a valid name. An invalid name
-            // keeps it open. Save also passes through here, since setting DialogResult closes the
-            // form.
+            // Unless Cancel was chosen, the form can only close with a valid name, and closing
+            // stores what the form shows in Account, as Save does. An invalid name keeps it open.
+            // Save also passes through here, since setting DialogResult closes the form.
             Closing += (sender, e) =>
             {
                 if (!cancelDialog)
                 {
                     if (ValidateAccount())
                     {
+                        SaveFields();
                         this.DialogResult = DialogResult.OK;
                     }
                     else
@@ -201,12 +202,16 @@ namespace PrideZa.Mobile
                     }
                 }
 
-                // The account's template is not among the stored templates, so a derived one is
-                // added to the binding source to give the dropdown an entry it can select.
+                // The account's template is not among the stored templates, so a derived one that
+                // keeps the account's template ID is added to give the dropdown an entry it can
+                // select.
                 if (!exists)
                 {
-                    Account.Template = Account.DeriveTemplate();
-                    bsTemplates.Add(Account.Template);
+                    ITemplate derived = Account.DeriveTemplate();
+                    derived.ID = Account.Template.ID;
+                    Account.Template = derived;
+                    templates.Add(derived);
+                    bsTemplates.Add(derived);
                 }
 
                 ddType.SelectedValue = Account.Template.ID;

@@ -86,16 +86,17 @@ namespace PrideZa.Mobile
         }
 
         /// <summary>
-        /// The new group's parent is the first selected row's ID. With no selection the parent is
-        /// null, not the group being viewed.
+        /// The new group's parent is the first selected row when that row is a group. Otherwise it
+        /// is the group being viewed.
         /// </summary>
         void itmCtxAddGroup_Click(object sender, EventArgs e)
         {
-            string parentId = null;
+            string parentId = currentGroupId;
             if (lstAccounts.SelectedIndices.Count > 0)
             {
                 ListViewItem lvi = lstAccounts.Items[lstAccounts.SelectedIndices[0]];
-                parentId = (lvi.Tag as INestable).ID;
+                if (lvi.Tag is IGroup)
+                    parentId = (lvi.Tag as IGroup).ID;
             }
 
             using (FrmEditGroup f = new FrmEditGroup(parentId))
@@ -116,8 +117,8 @@ namespace PrideZa.Mobile
         }
 
         /// <summary>
-        /// Unlike the context-menu version, this always nests the new group under the group being
-        /// viewed.
+        /// Unlike the context-menu version, this ignores the selected row and always nests the new
+        /// group under the group being viewed.
         /// </summary>
         void itmAddGroup_Click(object sender, EventArgs e)
         {
@@ -364,16 +365,15 @@ namespace PrideZa.Mobile
         }
 
         /// <summary>
-        /// The list reloads only when the login dialog returns OK.
+        /// The list reloads however the login dialog is closed, so it shows what an edit made
+        /// there stored.
         /// </summary>
         private void ShowAccount(IAccount account)
         {
             using (FrmShowAccount f = new FrmShowAccount(account))
             {
-                if (f.ShowDialog() == DialogResult.OK)
-                {
-                    RefreshView();
-                }
+                f.ShowDialog();
+                RefreshView();
             }
         }
 

@@ -1,8 +1,7 @@
-// Stand-in for the balticSD.WindowsMobile.IO file access of the device link (a device): device
-// paths ("\My Documents\x") map into the stand-in device's local folder.
+// Stand-in for the balticSD.WindowsMobile.IO file access of the device link (a device): no device
+// is ever connected here, so these members hold no storage and are never reached with a device.
 using System;
 using System.IO;
-using System.Linq;
 
 namespace balticSD.WindowsMobile.IO
 {
@@ -29,22 +28,14 @@ namespace balticSD.WindowsMobile.IO
 
     public class CEFileSystemInfo
     {
-        protected readonly WindowsMobileDevice _device;
-
         /// <summary>
         /// The device path.
         /// </summary>
         public string FullName { get; private set; }
 
-        protected CEFileSystemInfo(WindowsMobileDevice device, string path)
+        protected CEFileSystemInfo(string path)
         {
-            _device = device;
             FullName = path;
-        }
-
-        internal string LocalPath
-        {
-            get { return _device.ToLocalPath(FullName); }
         }
 
         /// <summary>
@@ -58,31 +49,25 @@ namespace balticSD.WindowsMobile.IO
 
     public class CEDirectoryInfo : CEFileSystemInfo
     {
-        public CEDirectoryInfo(WindowsMobileDevice device, string path) : base(device, path)
+        public CEDirectoryInfo(WindowsMobileDevice device, string path) : base(path)
         {
         }
 
         public CEFileInfo[] GetFiles(string searchPattern)
         {
-            if (!Directory.Exists(LocalPath))
-            {
-                return new CEFileInfo[0];
-            }
-            return Directory.GetFiles(LocalPath, searchPattern)
-                .Select(f => new CEFileInfo(_device, FullName.TrimEnd('\\') + "\\" + Path.GetFileName(f)))
-                .ToArray();
+            return new CEFileInfo[0];
         }
     }
 
     public class CEFileInfo : CEFileSystemInfo
     {
-        public CEFileInfo(WindowsMobileDevice device, string path) : base(device, path)
+        public CEFileInfo(WindowsMobileDevice device, string path) : base(path)
         {
         }
 
         public bool Exists
         {
-            get { return File.Exists(LocalPath); }
+            get { return false; }
         }
 
         public string Name
@@ -92,49 +77,32 @@ namespace balticSD.WindowsMobile.IO
 
         public CEFileStream Open(CEFileAccess access, CEFileMode mode, CEFileShare share)
         {
-            return new CEFileStream(new FileStream(LocalPath, FileMode.Open, FileAccess.Read, FileShare.None));
+            throw new NotSupportedException();
         }
 
-        /// <summary>
-        /// Creates the file (and its folder), emptying an existing one when overwrite is set.
-        /// </summary>
         public CEFileStream Create(bool overwrite)
         {
-            Directory.CreateDirectory(Path.GetDirectoryName(LocalPath));
-            return new CEFileStream(new FileStream(LocalPath, overwrite ? FileMode.Create : FileMode.CreateNew, FileAccess.Write));
+            throw new NotSupportedException();
         }
     }
 
     public class CEFileStream : IDisposable
     {
-        private readonly Stream _stream;
-
-        internal CEFileStream(Stream stream)
-        {
-            _stream = stream;
-        }
-
         public int Read(byte[] buffer, int offset, int count)
         {
-            return _stream.Read(buffer, offset, count);
+            return 0;
         }
 
-        /// <summary>
-        /// Copies the whole of the source stream to the device file.
-        /// </summary>
         public void Write(Stream source)
         {
-            source.CopyTo(_stream);
         }
 
         public void Close()
         {
-            _stream.Close();
         }
 
         public void Dispose()
         {
-            Close();
         }
     }
 }

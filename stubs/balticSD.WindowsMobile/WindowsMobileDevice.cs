@@ -1,28 +1,13 @@
 // Stand-in for the balticSD.WindowsMobile device link (a Windows Mobile phone over ActiveSync): a
-// plain device whose storage is a local folder and whose registry is empty. No device link exists
-// on this machine, so the manager lists no device.
+// plain device with an empty registry. No device link exists on this machine, so the manager lists
+// no device.
 using System;
 using System.Collections.Generic;
-using System.IO;
 
 namespace balticSD.WindowsMobile
 {
     public class WindowsMobileDevice
     {
-        /// <summary>
-        /// Local folder holding the device's file system ("\My Documents\x" lies at RootPath/My Documents/x).
-        /// </summary>
-        public string RootPath { get; private set; }
-
-        public WindowsMobileDevice(string rootPath)
-        {
-            RootPath = rootPath;
-        }
-
-        internal string ToLocalPath(string devicePath)
-        {
-            return Path.Combine(RootPath, devicePath.Replace('\\', Path.DirectorySeparatorChar).TrimStart(Path.DirectorySeparatorChar));
-        }
     }
 
     public class DeviceConnectionChangedEventArgs : EventArgs

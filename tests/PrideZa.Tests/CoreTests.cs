@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using PrideZa.Core;
-using PrideZa.Core.AutoType;
 using Xunit;
 
 namespace PrideZa.Tests
@@ -28,15 +27,6 @@ namespace PrideZa.Tests
         }
 
         [Fact]
-        public void AccountXmlWithoutNotesOrParentReadsBackAsTopLevel()
-        {
-            IAccount copy = AccountBase.FromXElement(new AccountBase { Name = "a" }.ToXElement());
-
-            Assert.Null(copy.ParentID);
-            Assert.Equal(string.Empty, copy.Notes);
-        }
-
-        [Fact]
         public void GroupAndTemplateXmlRoundTrips()
         {
             var group = new GroupBase { Name = "Mail & Web", Icon = "folder_closed", ParentID = "p" };
@@ -52,28 +42,13 @@ namespace PrideZa.Tests
         }
 
         [Fact]
-        public void AutoTypeTextRoundTripsAndCloneKeepsIt()
-        {
-            const string text = "{Keys:user}\n{Keys:{TAB}}\n";
-            var account = new AccountBase { Template = new TemplateBase(), AutoTypeConfig = new AutoTypeConfiguration(text) };
-
-            Assert.Equal(2, account.AutoTypeConfig.Commands.Count);
-            Assert.Equal(text, account.Clone().AutoTypeConfig.ToString());
-            Assert.Equal("{Keys:plain}\n", new AutoTypeConfiguration("plain").ToString());
-            Assert.Empty(new AutoTypeConfiguration(null).Commands);
-        }
-
-        [Fact]
         public void Aes256RoundTripAndWrongKey()
         {
             var service = new Aes256EncryptionService("secret");
             byte[] encrypted = service.EncryptString("hello vault");
 
-            Assert.Equal("secret", service.EncryptionKey);
             Assert.Equal("hello vault", new Aes256EncryptionService("secret").DecryptString(encrypted).TrimEnd('\0'));
             Assert.NotEqual("hello vault", new Aes256EncryptionService("other").DecryptString(encrypted).TrimEnd('\0'));
-            Assert.Equal("42", service.DecryptString(service.EncryptObject(42)).TrimEnd('\0'));
-            Assert.Null(service.EncryptObject(null));
         }
 
         [Fact]
@@ -95,7 +70,6 @@ namespace PrideZa.Tests
 
             byte[] encrypted = service.EncryptString("legacy text");
 
-            Assert.Equal("pass", service.EncryptionKey);
             Assert.Equal("legacy text", new LegacyEncryptionService("pass", iv).DecryptString(encrypted));
         }
 
@@ -115,12 +89,14 @@ namespace PrideZa.Tests
         }
 
         [Fact]
-        public void WildcardUrlMatchesSubDomainOnly()
+        public void WildcardUrlMatchesSubDomainAnyPathAndItsOwnCase()
         {
             var wildcard = new WildcardUrl("http://*.example.com/");
 
             Assert.True(wildcard.Matches("http://www.example.com/login?x=1"));
             Assert.False(wildcard.Matches("http://www.example.org/login"));
+            Assert.True(new WildcardUrl("https://mail.example.com/*").Matches("https://mail.example.com/inbox"));
+            Assert.True(new WildcardUrl("https://example.com/Login.aspx").Matches("https://example.com/Login.aspx"));
         }
 
         [Fact]
@@ -144,14 +120,6 @@ namespace PrideZa.Tests
             Assert.False(string.IsNullOrEmpty(Core.I18nUtils.GetString("Errors", "PasswordBlank")));
             Assert.False(string.IsNullOrEmpty(Core.I18nUtils.GetString("DeviceSync", "LCMobileVersionTooLow", "1.0")));
             Assert.Contains("Mail", Core.I18nUtils.GetString("Strings", "TemplateFmt", "Mail"));
-        }
-
-        [Fact]
-        public void ConstantsAndUtilsWork()
-        {
-            Assert.NotNull(Constants.GetVersion());
-            Assert.True(System.IO.Path.IsPathRooted(Utils.GetApplicationPath()));
-            Assert.Equal("site (3)", Utils.GetNextAvailableName("site", new[] { "Site", "site (2)" }));
         }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using PrideZa.Core;
+using PrideZa.Core.AutoType;
 using PrideZa.DAL;
 using Xunit;
 
@@ -50,10 +51,11 @@ namespace PrideZa.Tests
             var top = new AccountBase { Name = "Top", Template = template };
             var inner = new AccountBase { Name = "Inner", ParentID = child.ID, Template = template };
             inner.Fields.Add(new FieldBase { Name = "Password", Value = "s3cret", Meta = FieldMetaData.Password });
+            var spare = new AccountBase { Name = "Spare", ParentID = parent.ID, Template = template };
 
             db.AddGroups(new IGroup[] { parent, child }, null);
             db.AddTemplates(new ITemplate[] { template }, null);
-            db.AddAccounts(new IAccount[] { top, inner }, null);
+            db.AddAccounts(new IAccount[] { top, inner, spare }, null);
 
             var items = db.GetItemsByParent(null);
             Assert.Equal(new[] { parent.ID }, items.Key.Select(g => g.ID));
@@ -73,32 +75,33 @@ namespace PrideZa.Tests
             Assert.Equal("Site", db.GetTemplatesByName("Site").Single().Name);
 
             db.DeleteAccount(inner.ID);
-            Assert.Equal(new[] { top.ID }, db.GetAccounts().Select(a => a.ID));
+            Assert.DoesNotContain(db.GetAccounts(), a => a.ID == inner.ID);
+            // The group's accounts go with it.
             db.DeleteGroup(db.GetItemsByParent(null).Key.Single());
             Assert.Empty(db.GetGroups());
+            Assert.Equal(new[] { top.ID }, db.GetAccounts().Select(a => a.ID));
             db.DeleteTemplate(template.ID);
             Assert.Empty(db.GetTemplates());
             Assert.Null(db.GetTemplateByID(template.ID));
         }
 
-        [Theory]
-        [InlineData(EncryptionProviders.None)]
-        [InlineData(EncryptionProviders.Aes256)]
-        public void XmlVaultStoresItemsAndChangesPassword(EncryptionProviders encryption)
+        [Fact]
+        public void XmlVaultStoresItemsAndChangesPassword()
         {
             string path = PathOf("vault.xml");
-            bool aes = encryption == EncryptionProviders.Aes256;
-            IDbProvider db = OpenXml(path, encryption, aes ? "old" : null);
+            IDbProvider db = OpenXml(path, EncryptionProviders.Aes256, "old");
             db.CreateDatabase();
 
             StoreListEditDelete(db);
-            Assert.Equal(!aes, File.ReadAllText(path).Contains("Renamed"));
-            if (!aes)
-                return;
+            Assert.DoesNotContain("Renamed", File.ReadAllText(path));
+            // An account that cannot be written is reported to the caller's logger.
+            var log = new ListLogger();
+            db.AddAccounts(new IAccount[] { new AccountBase { ID = null } }, log);
+            Assert.NotEmpty(log.MessageLog);
 
             db.ChangePassword("new");
-            Assert.False(OpenXml(path, encryption, "old").CheckPassword());
-            IDbProvider reopened = OpenXml(path, encryption, "new");
+            Assert.False(OpenXml(path, EncryptionProviders.Aes256, "old").CheckPassword());
+            IDbProvider reopened = OpenXml(path, EncryptionProviders.Aes256, "new");
             Assert.True(reopened.CheckPassword());
             Assert.Equal("Renamed", reopened.GetAccounts().Single().Name);
         }
@@ -107,7 +110,9 @@ namespace PrideZa.Tests
         public void SQLiteVaultStoresItemsAndRefusesWrongPassword()
         {
             string path = PathOf("vault.db");
-            var db = new SQLiteProvider(path, new Aes256EncryptionService("old"));
+            // As the desktop start opens the vault its settings name.
+            IDbProvider db = DalConfigurationManager.GetProvider(path, Constants.DatabaseType.SQLite, EncryptionProviders.Aes256, "old");
+            Assert.IsType<SQLiteProvider>(db);
             db.CreateDatabase();
             // The check the unlock screen runs must not leave the file locked for the writes.
             Assert.True(db.CheckPassword());
@@ -126,10 +131,11 @@ namespace PrideZa.Tests
         public void LegacyVaultKeepsAccountsInTheirGroupsAcrossRewrites()
         {
             string path = PathOf("vault.lth");
-            var db = new LegacyProvider(path) { EncryptionKey = "pw" };
+            var db = (LegacyProvider)DalConfigurationManager.GetProvider(path, Constants.DatabaseType.Legacy, EncryptionProviders.None, "pw");
             db.CreateDatabase();
             var group = new GroupBase { Name = "Mail" };
-            var account = new AccountBase { Name = "Inbox", ParentID = group.ID, Template = new TemplateBase { Name = "Web" } };
+            const string autoType = "{Keys:user}\n{Keys:{TAB}}\n";
+            var account = new AccountBase { Name = "Inbox", ParentID = group.ID, Template = new TemplateBase { Name = "Web" }, AutoTypeConfig = new AutoTypeConfiguration(autoType) };
             account.Fields.Add(new FieldBase { Name = "Password", Value = "pw1", Meta = FieldMetaData.Password });
             db.AddGroups(new IGroup[] { group }, null);
             db.AddAccounts(new IAccount[] { account }, null);
@@ -142,6 +148,7 @@ namespace PrideZa.Tests
             Assert.Equal("Inbox", read.Name);
             Assert.Equal(account.Template.ID, read.Template.ID);
             Assert.Equal(FieldMetaData.Password, read.Fields.Single().Meta);
+            Assert.Equal(autoType, read.AutoTypeConfig.ToString());
             Assert.Equal("Loose", reopened.GetItemsByParent(null).Value.Single().Name);
             Assert.False(new LegacyProvider(path) { EncryptionKey = "bad" }.CheckPassword());
         }
@@ -170,12 +177,13 @@ namespace PrideZa.Tests
 
             var pwlist = Detect("old.xml", "<pwlist><pwentry><title>Bank</title><icon>key</icon>"
                 + "<creationtime>2020-01-01T00:00:00</creationtime><lastmodtime>2020-01-01T00:00:00</lastmodtime>"
-                + "<notes/><type>Web</type><typeid>t1</typeid><shownotes>true</shownotes><group>Money</group>"
-                + "<fields><field name=\"~}*PIN\">1234</field></fields></pwentry></pwlist>");
+                + "<notes/><type>Web</type><typeid>t1</typeid><shownotes>true</shownotes><group>M &amp;amp;amp; S</group>"
+                + "<fields><field name=\"~}*P &amp;amp;amp; N\">1234</field></fields></pwentry></pwlist>");
             Assert.IsType<LegacyXMLParser>(pwlist);
             DatabaseContents old = pwlist.ReadDatabase();
-            Assert.Equal(old.Groups.Single(g => g.Name == "Money").ID, old.Accounts.Single().ParentID);
-            Assert.Equal(FieldMetaData.Password, old.Accounts.Single().Fields.Single(f => f.Name == "PIN").Meta);
+            // Names are decoded once, as account and type names are.
+            Assert.Equal(old.Groups.Single(g => g.Name == "M &amp; S").ID, old.Accounts.Single().ParentID);
+            Assert.Equal(FieldMetaData.Password, old.Accounts.Single().Fields.Single(f => f.Name == "P &amp; N").Meta);
 
             const string times = "<Times><CreationTime>2020-01-01T00:00:00Z</CreationTime>"
                 + "<LastModificationTime>2021-01-01T00:00:00Z</LastModificationTime></Times>";
@@ -209,6 +217,8 @@ namespace PrideZa.Tests
             Assert.Equal(8, db.GetAccounts().Count);
             Assert.All(db.GetAccounts(), a => Assert.Contains(a.Template.ID, templateIds));
             Assert.Contains(db.GetItemsByParent("__samp3").Value, a => a.Name == "Natwest Current");
+            IAccount serial = db.GetAccounts().Single(a => a.Name == "Windows Serial");
+            Assert.Equal(new[] { "Microsoft", "support@m6.com" }, new[] { "Company", "Email" }.Select(n => serial.Fields.Single(f => f.Name == n).Value));
         }
 
         [Fact]

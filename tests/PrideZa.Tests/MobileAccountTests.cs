@@ -10,11 +10,12 @@ using PrideZa.Core;
 using PrideZa.DAL;
 using PrideZa.Mobile;
 using Xunit;
+using static PrideZa.Tests.MobileTests;
 
 namespace PrideZa.Tests
 {
     // The phone app's account jobs, driven through FrmMain's own handlers; the modal dialogs they
-    // open are answered in turn by Drive.
+    // open are answered in turn by MobileTests.Drive.
     [Collection("DalConfigurationManager")]
     public class MobileAccountTests : IDisposable
     {
@@ -66,7 +67,8 @@ namespace PrideZa.Tests
                     Get<MenuItem>(f, "itmSave").PerformClick();
                     Assert.True(f.Visible);
                     Get<TextBox>(f, "txtName").Text = "Webmail";
-                    Get<MenuItem>(f, "itmSave").PerformClick();
+                    // Closed from the title bar, it stores what it shows, as Save does.
+                    f.Close();
                 },
                 Reply(DialogResult.OK, "Error"));
 
@@ -75,7 +77,7 @@ namespace PrideZa.Tests
             Assert.Equal("me", saved.Fields.Single(x => x.Name == "Login").Value);
             Assert.Equal("note", saved.Notes);
             Assert.Equal(icon, saved.Icon);
-            ListViewItem row = Get<ListView>(main, "lstAccounts").Items.Cast<ListViewItem>().Single(i => i.Text == "Webmail");
+            ListViewItem row = Get<ListView>(main, "lstAccounts").Items[Rows(main).IndexOf("Webmail")];
             Assert.Equal(WinMobileUtils.IconMap[icon], row.ImageIndex);
         }
 
@@ -100,16 +102,24 @@ namespace PrideZa.Tests
                     Assert.Equal(labels.Single(l => l.Text == "0123456").Top, buttons[1].Top);
                     buttons[0].PerformClick();
                     dialled = CaptureStdout(() => buttons[1].PerformClick());
-                    Get<MenuItem>(f, "itmBack").PerformClick();
+                    Get<MenuItem>(f, "itmEdit").PerformClick();
+                    f.Close();
                 },
                 box =>
                 {
                     Assert.Equal("Password", box.Text);
                     Assert.Contains(box.GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance), fi => fi.GetValue(box) as string == "s3cret");
                     box.DialogResult = DialogResult.OK;
+                },
+                editor =>
+                {
+                    Get<TextBox>(editor, "txtName").Text = "Savings";
+                    Get<MenuItem>(editor, "itmSave").PerformClick();
                 });
 
             Assert.Equal("0123456", dialled.Trim());
+            // The list shows the edit however the view was closed.
+            Assert.Equal(new[] { "Savings" }, Rows(_main));
         }
 
         [Fact]
@@ -171,7 +181,30 @@ namespace PrideZa.Tests
             Select(main, "Old");
             Drive(() => Call(main, "itmDelete_Click", null, EventArgs.Empty), Reply(DialogResult.Yes, null));
             Assert.Null(DalConfigurationManager.Provider.GetAccountByID(account.ID));
-            Assert.DoesNotContain(Get<ListView>(main, "lstAccounts").Items.Cast<ListViewItem>(), i => i.Text == "Old");
+            Assert.DoesNotContain("Old", Rows(main));
+        }
+
+        [Fact]
+        public void EditAccountOfUnstoredTypeKeepsItsType()
+        {
+            IAccount account = Store("Saved", new FieldBase { Name = "Login", Value = "me" });
+            account.Template = new TemplateBase { Name = "Gone" };
+            DalConfigurationManager.Provider.EditAccount(account);
+            FrmMain main = MainInGroup();
+            Select(main, "Saved");
+
+            Drive(() => Call(main, "itmEdit_Click", null, EventArgs.Empty),
+                f =>
+                {
+                    // Away to a stored type and back to the one derived from the account.
+                    Get<ComboBox>(f, "ddType").SelectedValue = _book.ID;
+                    Get<ComboBox>(f, "ddType").SelectedValue = account.Template.ID;
+                    Get<MenuItem>(f, "itmSave").PerformClick();
+                });
+
+            IAccount saved = DalConfigurationManager.Provider.GetAccountByID(account.ID);
+            Assert.Equal(account.Template.ID, saved.Template.ID);
+            Assert.Equal("me", saved.Fields.Single().Value);
         }
 
         private IAccount Store(string name, params IField[] fields)
@@ -187,11 +220,6 @@ namespace PrideZa.Tests
             _main.Show();
             Call(_main, "ShowGroup", _group.ID, false);
             return _main;
-        }
-
-        private static void Select(FrmMain main, string name)
-        {
-            Get<ListView>(main, "lstAccounts").Items.Cast<ListViewItem>().Single(i => i.Text == name).Selected = true;
         }
 
         // Picks entry `item` of the context button beside field `field` (0 phone, 1 hidden, 2 URL,
@@ -221,59 +249,16 @@ namespace PrideZa.Tests
             };
         }
 
-        /// <summary>
-        /// Runs act; each modal dialog that opens meanwhile is handed to the next step. A failed step
-        /// cancels every dialog left open and is rethrown, so a broken job cannot hang the run.
-        /// </summary>
-        private static void Drive(Action act, params Action<Form>[] steps)
-        {
-            var seen = new List<Form>();
-            Exception failure = null;
-            using (var timer = new Timer { Interval = 50 })
-            {
-                timer.Tick += (s, e) =>
-                {
-                    foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible).ToList())
-                    {
-                        if (failure != null || seen.Count == steps.Length)
-                        {
-                            if (f.GetType().GetField("cancelDialog", BindingFlags.NonPublic | BindingFlags.Instance) != null)
-                                Set(f, "cancelDialog", true);
-                            f.DialogResult = DialogResult.Cancel;
-                        }
-                        else if (!seen.Contains(f))
-                        {
-                            Action<Form> step = steps[seen.Count];
-                            seen.Add(f);
-                            f.BeginInvoke((Action)(() =>
-                            {
-                                try { step(f); }
-                                catch (Exception ex) { failure = failure ?? ex; }
-                            }));
-                        }
-                    }
-                };
-                timer.Start();
-                act();
-            }
-            if (failure != null)
-                throw new Exception("Dialog step failed", failure);
-            Assert.Equal(steps.Length, seen.Count);
-        }
-
         [DllImport("libc")]
         private static extern int dup(int fd);
 
         [DllImport("libc")]
         private static extern int dup2(int fd, int fd2);
 
-        // The phone stand-in writes the dialled number to the process's standard output. Mono
-        // looks for it beside the assembly, which the runner runs from a shadow copy.
+        // The phone stand-in, beside the assembly, writes the dialled number to the process's
+        // standard output.
         private string CaptureStdout(Action act)
         {
-            string shadow = Path.Combine(Path.GetDirectoryName(typeof(FrmShowAccount).Assembly.Location), "libphone.so");
-            if (!File.Exists(shadow))
-                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "libphone.so"), shadow);
             string file = Path.Combine(_dir, "stdout.txt");
             int saved = dup(1);
             using (var fs = new FileStream(file, FileMode.Create))
@@ -283,21 +268,6 @@ namespace PrideZa.Tests
                 finally { dup2(saved, 1); }
             }
             return File.ReadAllText(file);
-        }
-
-        private static T Get<T>(object o, string name)
-        {
-            return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
-        }
-
-        private static void Set(object o, string name, object value)
-        {
-            o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(o, value);
-        }
-
-        private static object Call(object o, string name, params object[] args)
-        {
-            return o.GetType().GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
         }
     }
 }

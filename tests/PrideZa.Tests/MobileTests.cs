@@ -14,7 +14,8 @@ using Xunit;
 namespace PrideZa.Tests
 {
     // The phone app's start, unlock, browsing, groups, account types, options and about, driven
-    // through its own forms and handlers; the modal dialogs they open are answered in turn by Drive.
+    // through its own forms and handlers; the modal dialogs they open are answered in turn by Drive,
+    // which MobileAccountTests shares.
     [Collection("DalConfigurationManager")]
     public class MobileTests : IDisposable
     {
@@ -118,6 +119,17 @@ namespace PrideZa.Tests
         {
             FrmMain main = OpenMain();
             IDbProvider db = DalConfigurationManager.Provider;
+
+            // The context menu nests under the selected row when it is a group, else under the
+            // group being viewed.
+            Activate(main, "Accounts");
+            Select(main, "First Direct Maestro");
+            Drive(() => Call(main, "itmCtxAddGroup_Click", null, EventArgs.Empty), Name("Loans"));
+            Select(main, "Loans");
+            Drive(() => Call(main, "itmCtxAddGroup_Click", null, EventArgs.Empty), Name("Car"));
+            Assert.Contains("Loans", Rows(main));
+            Assert.Equal(db.GetGroups().Single(g => g.Name == "Loans").ID, db.GetGroups().Single(g => g.Name == "Car").ParentID);
+            Call(main, "ShowGroup", null, false);
 
             Drive(() => Call(main, "itmAddGroup_Click", null, EventArgs.Empty),
                 f =>
@@ -241,10 +253,7 @@ namespace PrideZa.Tests
             using (var about = new FrmAbout())
                 Assert.EndsWith(" " + typeof(FrmMain).Assembly.GetName().Version.ToString(3), Get<Label>(about, "lblVersion").Text);
 
-            // The page ships beside the program; a shadow-copying runner gets it copied over.
-            string page = Path.Combine(Path.GetDirectoryName(typeof(FrmMain).Assembly.Location), "prideza.htm");
-            if (!File.Exists(page))
-                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "prideza.htm"), page);
+            // The build puts the page beside the program (xunit.runner.json turns shadow copies off).
             FrmMain main = OpenMain();
             try
             {
@@ -341,12 +350,12 @@ namespace PrideZa.Tests
             Application.DoEvents();
         }
 
-        private static List<string> Rows(FrmMain main)
+        internal static List<string> Rows(FrmMain main)
         {
             return Get<ListView>(main, "lstAccounts").Items.Cast<ListViewItem>().Select(i => i.Text).ToList();
         }
 
-        private static void Select(FrmMain main, string name)
+        internal static void Select(FrmMain main, string name)
         {
             Get<ListView>(main, "lstAccounts").Items.Cast<ListViewItem>().Single(i => i.Text == name).Selected = true;
         }
@@ -386,7 +395,7 @@ namespace PrideZa.Tests
         /// failed step, or past the last step, every dialog is cancelled, so a broken job cannot
         /// hang the run.
         /// </summary>
-        private static void Drive(Action act, params Action<Form>[] steps)
+        internal static void Drive(Action act, params Action<Form>[] steps)
         {
             var seen = new List<Form>();
             Exception failure = null;
@@ -427,12 +436,12 @@ namespace PrideZa.Tests
             Assert.Equal(steps.Length, seen.Count);
         }
 
-        private static T Get<T>(object o, string name)
+        internal static T Get<T>(object o, string name)
         {
             return (T)o.GetType().GetField(name, Any).GetValue(o);
         }
 
-        private static object Call(object o, string name, params object[] args)
+        internal static object Call(object o, string name, params object[] args)
         {
             return o.GetType().GetMethod(name, Any).Invoke(o, args);
         }
