@@ -151,6 +151,8 @@ namespace PrideZa.Core
             }
             else if (pattern.Length > 0)
             {
+                // The pattern pieces are lower-cased below, so the value is too.
+                stringToMatch = stringToMatch.ToLowerInvariant();
                 // A leading "/" is treated like a leading "*", so a pattern of "/" alone matches
                 // any value.
                 if(pattern[0] == '*' || pattern[0] == '/') {
@@ -158,19 +160,19 @@ namespace PrideZa.Core
                     {
                         matches = true;
                     }                 
-                    else if (pattern[pattern.Length-1] == '*' && pattern.Length >= 2 && stringToMatch.ToLowerInvariant().Contains(pattern.Substring(1, pattern.Length-2).ToLowerInvariant())) // A pattern of "/*" or "**" leaves nothing to find, so it matches any value
+                    else if (pattern[pattern.Length-1] == '*' && pattern.Length >= 2 && stringToMatch.Contains(pattern.Substring(1, pattern.Length-2).ToLowerInvariant())) // A pattern of "/*" or "**" leaves nothing to find, so it matches any value
                     {
                         // file://*.example.com/
                         //        examplefoo.com
                         matches = true;
                     }
-                    else if (pattern.Length > 1 && stringToMatch.ToLowerInvariant().EndsWith(pattern.Substring(1).ToLowerInvariant())) {
+                    else if (pattern.Length > 1 && stringToMatch.EndsWith(pattern.Substring(1).ToLowerInvariant())) {
                         // file://*.example.com/
                         //             bar.example.com
                         matches = true;
                     }
                 }
-                else if(pattern[pattern.Length - 1] == '*' && stringToMatch.ToLowerInvariant().StartsWith(pattern.Substring(0, pattern.Length - 1).ToLowerInvariant())) {
+                else if(pattern[pattern.Length - 1] == '*' && stringToMatch.StartsWith(pattern.Substring(0, pattern.Length - 1).ToLowerInvariant())) {
                     // file://example.com/foo/*
 
                     matches = true;

@@ -77,7 +77,7 @@ namespace PrideZa.Tests
             Assert.Equal("me", saved.Fields.Single(x => x.Name == "Login").Value);
             Assert.Equal("note", saved.Notes);
             Assert.Equal(icon, saved.Icon);
-            ListViewItem row = Get<ListView>(main, "lstAccounts").Items[Rows(main).IndexOf("Webmail")];
+            ListViewItem row = Get<ListView>(main, "lstAccounts").Items.Cast<ListViewItem>().Single(i => i.Text == "Webmail");
             Assert.Equal(WinMobileUtils.IconMap[icon], row.ImageIndex);
         }
 
