@@ -94,7 +94,7 @@ namespace PrideZa.Core
                 Notes = this.Notes,
                 AutoTypeConfig = new AutoType.AutoTypeConfiguration(this.AutoTypeConfig.ToString()),
                 ParentID = this.ParentID,
-                Template = this.Template.Clone()
+                Template = this.Template == null ? null : this.Template.Clone()
             };
             foreach (IField field in Fields)
             {

@@ -23,8 +23,10 @@ namespace PrideZa.Core
             set
             {
                 _passphrase = value;
-                MD5 md = new MD5CryptoServiceProvider();
-                _key = md.ComputeHash(Encoding.UTF8.GetBytes(value ?? string.Empty));
+                using (MD5 md = new MD5CryptoServiceProvider())
+                {
+                    _key = md.ComputeHash(Encoding.UTF8.GetBytes(value ?? string.Empty));
+                }
             }
         }
         public byte[] InitializationVector
@@ -102,10 +104,7 @@ namespace PrideZa.Core
 				{
 					using (CryptoStream cs = new CryptoStream(ms, transform, CryptoStreamMode.Read))
 					{
-						using (StreamReader sr = new StreamReader(cs))
-						{
-							return Encoding.UTF8.GetBytes(sr.ReadToEnd());
-						}
+						return Utils.ReadAllBytes(cs, input.Length);
 					}
 				}
 			}

@@ -34,7 +34,7 @@ namespace PrideZa.Core
 			int i = BitConverter.ToInt32(b, BitConverter.ToInt32(b, 60) + 8);
 			DateTime dt = new DateTime(1970, 1, 1, 0, 0, 0);
 			dt = dt.AddSeconds(i);
-			dt = dt.AddHours(TimeZone.CurrentTimeZone.GetUtcOffset(dt).Hours);
+			dt = dt.Add(TimeZone.CurrentTimeZone.GetUtcOffset(dt));
 			return dt;
 		} 
 

@@ -184,8 +184,8 @@ namespace PrideZa.Core
 
         public override string ToString()
         {
-            // The Port field is included only when not -1; the anchor is omitted when it was "*".
-            return Protocol + "://" + UserInfo + Host + (Port == -1 ? "" : ":" + Port) + Path + Query + (Anchor == "*" ? string.Empty : "#" + Anchor);
+            // The Port field is included only when not -1; user info, directory, query and anchor are omitted when they were "*".
+            return Protocol + "://" + (UserInfo == "*" ? string.Empty : UserInfo + "@") + Host + (Port == -1 ? "" : ":" + Port) + (DirectoryName == "*" ? FileName : Path) + (Query == "*" ? string.Empty : "?" + Query) + (Anchor == "*" ? string.Empty : "#" + Anchor);
         }
     }
 }

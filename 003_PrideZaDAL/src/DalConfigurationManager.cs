@@ -59,8 +59,8 @@ namespace PrideZa.DAL
             Constants.DatabaseType databaseType, EncryptionProviders encryptionAlgorithm, string password)
         {
             IEncryptionService encryptionService;
-            // If building the chosen encryption service throws, the provider falls back to no
-            // encryption rather than failing, so the file is then read and written as plain UTF-8.
+            // If building the chosen encryption service throws, the error reaches the caller, so a
+            // file meant to be encrypted is never read or written as plain UTF-8.
             try
             {
                 switch (encryptionAlgorithm)
@@ -77,7 +77,7 @@ namespace PrideZa.DAL
             }
             catch
             {
-                encryptionService = new NullEncryptionService();
+                throw;
             }
 
             // The type picks the store; XML and any other type give an XmlProvider.

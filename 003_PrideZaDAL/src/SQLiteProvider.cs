@@ -84,12 +84,12 @@ namespace PrideZa.DAL
 
         /// <summary>
         /// Accepts either a bare path or a string containing "Data Source=". In the second case,
-        /// everything after "Data Source=" becomes FileName.
+        /// the value after "Data Source=", up to the next ';', becomes FileName.
         /// </summary>
         public SQLiteProvider(string pathOrConnectionString)
             : base(pathOrConnectionString)
         {
-            var match = Regex.Match(pathOrConnectionString, @"\s*?Data Source=(.*)", RegexOptions.CultureInvariant | RegexOptions.IgnoreCase);
+            var match = Regex.Match(pathOrConnectionString, @"\s*?Data Source=([^;]*)", RegexOptions.CultureInvariant | RegexOptions.IgnoreCase);
             if (match.Success)
             {
                 FileName = match.Groups[1].Value;
@@ -1452,6 +1452,8 @@ namespace PrideZa.DAL
 
             SQLiteConnection conn = null;
             MultipleExceptionLogger errors = new MultipleExceptionLogger();
+            // Put back when the change does not commit, as the file then keeps the old key.
+            string oldPassword = Encryption.EncryptionKey;
             try
             {
                 conn = GetConnection(_filename);
@@ -1464,6 +1466,17 @@ namespace PrideZa.DAL
                     using (var command = conn.CreateCommand())
                     {
                         command.Transaction = transaction;
+
+                        // Rows the read above skipped would be lost by the delete, so the change
+                        // stops here unless every stored row was read.
+                        command.CommandText = "SELECT (SELECT COUNT(*) FROM accounts) + (SELECT COUNT(*) FROM groups) + (SELECT COUNT(*) FROM templates)"
+                            + " + (SELECT COUNT(*) FROM accountfields WHERE accountid IN (SELECT accountid FROM accounts))"
+                            + " + (SELECT COUNT(*) FROM templatefields WHERE templateid IN (SELECT templateid FROM templates))";
+                        if (Convert.ToInt32(command.ExecuteScalar()) != dbContents.Accounts.Count + dbContents.Groups.Count + dbContents.Templates.Count
+                            + dbContents.Accounts.Sum(a => a.Fields.Count) + dbContents.Templates.Sum(t => t.Fields.Count))
+                        {
+                            throw new InvalidOperationException("Some rows could not be read, so the password was not changed.");
+                        }
 
                         // Delete the existing data
                         command.CommandText = @"DELETE FROM accounts;
@@ -1502,12 +1515,11 @@ namespace PrideZa.DAL
                     }
 
                     // Each collection is re-added separately, so a failure in one does not stop
-                    // the others. AddAccounts and friends also log per-item failures to _logger
-                    // without throwing, so such rows are dropped silently, while the transaction
-                    // still commits.
+                    // the others. AddAccounts and friends log per-item failures to errors without
+                    // throwing.
                     try
                     {
-                        AddAccounts(conn, transaction, dbContents.Accounts, _logger);
+                        AddAccounts(conn, transaction, dbContents.Accounts, errors);
                     }
                     catch (Exception ex)
                     {
@@ -1515,7 +1527,7 @@ namespace PrideZa.DAL
                     }
                     try
                     {
-                        AddGroups(conn, transaction, dbContents.Groups, _logger);
+                        AddGroups(conn, transaction, dbContents.Groups, errors);
                     }
                     catch (Exception ex)
                     {
@@ -1523,20 +1535,24 @@ namespace PrideZa.DAL
                     }
                     try
                     {
-                        AddTemplates(conn, transaction, dbContents.Templates, _logger);
+                        AddTemplates(conn, transaction, dbContents.Templates, errors);
                     }
                     catch (Exception ex)
                     {
                         errors.MessageLog.Add(ex);
                     }
 
-                    // The commit happens even when errors were collected. The provider's key has
-                    // already been changed whether or not the commit succeeds.
-                    transaction.Commit();
+                    // The commit happens only when no errors were collected; otherwise the
+                    // transaction rolls back, and the old key is put back below.
+                    if (errors.MessageLog.Count == 0)
+                    {
+                        transaction.Commit();
+                    }
                 }
             }
             catch
             {
+                Encryption.EncryptionKey = oldPassword;
                 throw;
             }
             finally
@@ -1550,6 +1566,7 @@ namespace PrideZa.DAL
 
             if (errors.MessageLog.Count > 0)
             {
+                Encryption.EncryptionKey = oldPassword;
                 errors.MessageLog.Insert(0, new Exception(I18nUtils.GetString("Errors", "NonFatalErrors")));
                 throw new MultipleException(errors.MessageLog);
             }

@@ -10,7 +10,8 @@ namespace PrideZa.Mobile
     public partial class FrmEditType : System.Windows.Forms.Form
     {
         /// <summary>
-        /// When true, the duplicate name check is skipped.
+        /// When true, the duplicate name check runs only once the name is changed, so the
+        /// template being edited is not taken for a duplicate of itself.
         /// </summary>
         private bool editing = false;
         /// <summary>
@@ -107,7 +108,7 @@ namespace PrideZa.Mobile
                 return false;
             }
 
-            if (!editing)
+            if (!editing || txtName.Text != SelectedTemplate.Name)
             {
                 foreach (ITemplate template in templates)
                 {

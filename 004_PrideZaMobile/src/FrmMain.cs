@@ -245,7 +245,14 @@ namespace PrideZa.Mobile
                         I18nUtils.GetString("Strings", "ConfirmDeletion"),
                         MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) == DialogResult.Yes)
                     {
-                        DalConfigurationManager.Provider.DeleteAccount(nst.ID);
+                        try
+                        {
+                            DalConfigurationManager.Provider.DeleteAccount(nst.ID);
+                        }
+                        catch (Exception ex)
+                        {
+                            MessageBox.Show(ex.Message, I18nUtils.GetString("Errors", "ErrorSaving"), MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
+                        }
                     }
                 }
                 else if (nst is IGroup)
@@ -254,7 +261,14 @@ namespace PrideZa.Mobile
                         I18nUtils.GetString("Strings", "ConfirmDeletion"),
                         MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) == DialogResult.Yes)
                     {
-                        DalConfigurationManager.Provider.DeleteGroup(nst as IGroup);
+                        try
+                        {
+                            DalConfigurationManager.Provider.DeleteGroup(nst as IGroup);
+                        }
+                        catch (Exception ex)
+                        {
+                            MessageBox.Show(ex.Message, I18nUtils.GetString("Errors", "ErrorSaving"), MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
+                        }
                     }
                 }
 
@@ -290,21 +304,21 @@ namespace PrideZa.Mobile
             {
                 if (!File.Exists(DalConfigurationManager.Provider.FileName))
                 {
-                    FrmSetupWizard f = new FrmSetupWizard();
-                    if (f.ShowDialog() != DialogResult.OK)
-                    {
-                        Application.Exit();
-                        return;
-                    }
+                    using (FrmSetupWizard f = new FrmSetupWizard())
+                        if (f.ShowDialog() != DialogResult.OK)
+                        {
+                            Application.Exit();
+                            return;
+                        }
                 }
 
                 // If the prompt is cancelled, the method returns before currentGroupId or the list
                 // change, so the previous view stays.
                 if (!DalConfigurationManager.Provider.CheckPassword())
                 {
-                    FrmPromptPass f = new FrmPromptPass();
-                    if (f.ShowDialog() != DialogResult.OK)
-                        return;
+                    using (FrmPromptPass f = new FrmPromptPass())
+                        if (f.ShowDialog() != DialogResult.OK)
+                            return;
                 }
             }
             catch (Exception ex)

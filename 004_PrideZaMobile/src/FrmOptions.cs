@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Windows.Forms;
 using System.IO;
@@ -13,8 +14,8 @@ namespace PrideZa.Mobile
     public partial class FrmOptions : Form
     {
         /// <summary>
-        /// Set by Save and Cancel so the Closing handler skips the unsaved-changes prompt. Any
-        /// other way of closing triggers the prompt.
+        /// Set by Cancel and by a save that passes validation, so the Closing handler skips the
+        /// unsaved-changes prompt. Any other way of closing triggers the prompt.
         /// </summary>
         private bool closeAllowed = false;
 
@@ -67,7 +68,6 @@ namespace PrideZa.Mobile
 
             itmSave.Click += (s, e) =>
             {
-                closeAllowed = true;
                 SavePreferences();
             };
 
@@ -78,7 +78,8 @@ namespace PrideZa.Mobile
                     DialogResult result = MessageBox.Show(I18nUtils.GetString("Strings", "PromptSaveSettingsDesc"), I18nUtils.GetString("Strings", "SaveChanges"),
                                                             MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
 
-                    // Cancel keeps the form open, Yes saves, and No closes without saving.
+                    // Cancel keeps the form open, Yes saves (a save that fails validation keeps it
+                    // open too), and No closes without saving.
                     switch (result)
                     {
                         case DialogResult.Cancel:
@@ -86,6 +87,7 @@ namespace PrideZa.Mobile
                             break;
                         case DialogResult.Yes:
                             SavePreferences();
+                            e.Cancel = !closeAllowed;
                             break;
                         default:
                             // do nothing.
@@ -104,13 +106,24 @@ namespace PrideZa.Mobile
             if (ValidateSettings())
             {
                 IDbProvider provider = DalConfigurationManager.Provider;
+                string fileName = provider.FileName;
                 provider.FileName = txtDBLocation.Text;
 
                 // The password is changed only when it differs, and after FileName has already
-                // been set to the new path.
+                // been set to the new path. A file that cannot be re-keyed is reported; the
+                // provider keeps its old path and the form stays open.
                 if (provider.Encryption.EncryptionKey != txtPassword.Text)
                 {
-                    provider.ChangePassword(txtPassword.Text);
+                    try
+                    {
+                        provider.ChangePassword(txtPassword.Text);
+                    }
+                    catch (Exception ex)
+                    {
+                        provider.FileName = fileName;
+                        MessageBox.Show(ex.Message, I18nUtils.GetString("Errors", "ErrorSaving"), MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
+                        return;
+                    }
                 }
 
                 WinMobileConfigurationManager config = new WinMobileConfigurationManager
@@ -121,6 +134,7 @@ namespace PrideZa.Mobile
 
                 WinMobileConfigurationManager.SaveConfiguration(config);
 
+                closeAllowed = true;
                 DialogResult = DialogResult.OK;
             }
         }

@@ -80,7 +80,7 @@ namespace PrideZa.Mobile
             var config = new WinMobileConfigurationManager
             {
                 Provider = provider,
-                FirstRun = File.Exists(provider.FileName),
+                FirstRun = !File.Exists(provider.FileName),
                 Language = settings.Language,
             };
 

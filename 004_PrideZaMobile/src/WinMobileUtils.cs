@@ -67,8 +67,8 @@ namespace PrideZa.Mobile {
     public static int GetImagePosition(string imageName) {
       int index = 0;
       // An unknown name falls back to the "default" entry, then to -1 if that is missing too.
-      if (!_iconMap.TryGetValue(imageName, out index))
-        if (!_iconMap.TryGetValue("default", out index))
+      if (!IconMap.TryGetValue(imageName, out index))
+        if (!IconMap.TryGetValue("default", out index))
           index = -1;
 
       return index;

@@ -24,6 +24,7 @@ namespace PrideZa.Tests
             Assert.Equal("t1", copy.Template.ID);
             Assert.Equal(FieldMetaData.Password | FieldMetaData.Phone, copy.Fields.Single().Meta);
             Assert.Equal("1234", copy.Fields.Single().Value);
+            Assert.Null(new AccountBase { Name = "no type" }.Clone().Template);
         }
 
         [Fact]
@@ -71,6 +72,8 @@ namespace PrideZa.Tests
             byte[] encrypted = service.EncryptString("legacy text");
 
             Assert.Equal("legacy text", new LegacyEncryptionService("pass", iv).DecryptString(encrypted));
+            byte[] binary = { 0xff, 0x00, 0xc3, 0x28 };
+            Assert.Equal(binary, new LegacyEncryptionService("pass", iv).Decrypt(service.Encrypt(binary)));
         }
 
         [Fact]
@@ -97,6 +100,8 @@ namespace PrideZa.Tests
             Assert.False(wildcard.Matches("http://www.example.org/login"));
             Assert.True(new WildcardUrl("https://mail.example.com/*").Matches("https://mail.example.com/inbox"));
             Assert.True(new WildcardUrl("https://example.com/Login.aspx").Matches("https://example.com/Login.aspx"));
+            Assert.Equal("http://example.com", new WildcardUrl("http://example.com").ToString());
+            Assert.Equal("http://u:p@example.com/login?x=1", new WildcardUrl("http://u:p@example.com/login?x=1").ToString());
         }
 
         [Fact]

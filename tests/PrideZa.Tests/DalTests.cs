@@ -1,4 +1,5 @@
 using System;
+using System.Data.SQLite;
 using System.IO;
 using System.Linq;
 using PrideZa.Core;
@@ -125,6 +126,24 @@ namespace PrideZa.Tests
             var reopened = new SQLiteProvider(path, new Aes256EncryptionService("new"));
             Assert.True(reopened.CheckPassword());
             Assert.Equal("Renamed", reopened.GetAccounts().Single().Name);
+
+            // A commit refused while another program reads the file leaves the key the file keeps.
+            using (var other = new SQLiteConnection("Data Source=" + path))
+            using (SQLiteCommand command = other.CreateCommand())
+            {
+                other.Open();
+                command.CommandText = "SELECT * FROM meta";
+                using (SQLiteDataReader open = command.ExecuteReader())
+                {
+                    open.Read();
+                    Assert.Throws<SQLiteException>(() => reopened.ChangePassword("newer"));
+                }
+            }
+            Assert.True(reopened.CheckPassword());
+            // A row the key cannot read stops the change, so the row is not deleted.
+            new SQLiteProvider(path).AddGroups(new IGroup[] { new GroupBase { Name = "Plain" } }, null);
+            Assert.Throws<InvalidOperationException>(() => reopened.ChangePassword("newer"));
+            Assert.Equal("Plain", new SQLiteProvider(path).GetGroups().Single().Name);
         }
 
         [Fact]
@@ -151,6 +170,14 @@ namespace PrideZa.Tests
             Assert.Equal(autoType, read.AutoTypeConfig.ToString());
             Assert.Equal("Loose", reopened.GetItemsByParent(null).Value.Single().Name);
             Assert.False(new LegacyProvider(path) { EncryptionKey = "bad" }.CheckPassword());
+
+            // The group goes with its stored subgroups and their accounts.
+            var sub = new GroupBase { Name = "Sub", ParentID = group.ID };
+            reopened.AddGroups(new IGroup[] { sub }, null);
+            reopened.AddAccounts(new IAccount[] { new AccountBase { Name = "Deep", ParentID = sub.ID } }, null);
+            reopened.DeleteGroup(group);
+            Assert.Empty(reopened.GetGroups());
+            Assert.Equal("Loose", reopened.GetAccounts().Single().Name);
         }
 
         // Writes the text unless it is null (the file was made by a provider), then detects it.

@@ -169,6 +169,27 @@ namespace PrideZa.Tests
         }
 
         [Fact]
+        public void ImportStoresNewLoginsAndReportsOnlyThem()
+        {
+            SaveLogin();
+            // The import group exists beforehand because a new PrideZa.Group needs WPF, which Mono
+            // lacks. The reply's localized text needs WPF too, so only the store and event are checked.
+            DalConfigurationManager.Provider.AddGroups(new IGroup[] { new GroupBase { ID = "ff", Name = "Firefox Passwords" } }, new NullLogger());
+            string[] added = null;
+            FirefoxServer.AccountAddedDelegate record = (sender, accounts) => { added = accounts.Select(a => a.Name).ToArray(); };
+            FirefoxServer.Instance.AccountAdded += record;
+            try
+            {
+                Send(new JObject { { "type", "Import" }, { "accounts", new JArray(new JObject
+                    { { "url", "https://other.org/login" }, { "username", "bob" }, { "usernameID", "user" }, { "password", "pw" }, { "passwordID", "pass" } }) } }.ToString());
+            }
+            finally { FirefoxServer.Instance.AccountAdded -= record; }
+
+            Assert.Equal(new[] { "Other.org" }, added);
+            Assert.Equal("ff", DalConfigurationManager.Provider.GetAccounts().Single(a => a.Name == "Other.org").ParentID);
+        }
+
+        [Fact]
         public void RequestWithoutAnOpenVaultGetsNotLoggedIn()
         {
             DalConfigurationManager.Configure(new WPFConfigurationManager { Provider = new NullDbProvider() });

@@ -178,6 +178,14 @@ namespace PrideZa.Tests
             Drive(() => Call(main, "itmDelete_Click", null, EventArgs.Empty), Reply(DialogResult.No, null));
             Assert.NotNull(DalConfigurationManager.Provider.GetAccountByID(account.ID));
 
+            // A failed write is shown, as for add and edit, and the account stays.
+            IDbProvider db = DalConfigurationManager.Provider;
+            DalConfigurationManager.Provider = new Unwritable(db.FileName);
+            Select(main, "Old");
+            Drive(() => Call(main, "itmDelete_Click", null, EventArgs.Empty), Reply(DialogResult.Yes, null), Reply(DialogResult.OK, "ErrorSaving"));
+            Assert.Contains("Old", Rows(main));
+            DalConfigurationManager.Provider = db;
+
             Select(main, "Old");
             Drive(() => Call(main, "itmDelete_Click", null, EventArgs.Empty), Reply(DialogResult.Yes, null));
             Assert.Null(DalConfigurationManager.Provider.GetAccountByID(account.ID));
@@ -205,6 +213,17 @@ namespace PrideZa.Tests
             IAccount saved = DalConfigurationManager.Provider.GetAccountByID(account.ID);
             Assert.Equal(account.Template.ID, saved.Template.ID);
             Assert.Equal("me", saved.Fields.Single().Value);
+        }
+
+        // Deleting fails to write, as on a full disk.
+        private class Unwritable : XmlProvider, IDbProvider
+        {
+            public Unwritable(string file) : base(file, new NullEncryptionService()) { }
+
+            public new void DeleteAccount(string accountId)
+            {
+                throw new IOException("Disk full");
+            }
         }
 
         private IAccount Store(string name, params IField[] fields)

@@ -45,6 +45,7 @@ namespace PrideZa.Tests
         {
             string vault = Path.Combine(_dir, "first.lce");
             Start(vault);
+            Assert.True(WinMobileConfigurationManager.LoadConfiguration(true).FirstRun);
 
             Drive(() => _main = new FrmMain(),
                 wizard =>
@@ -232,10 +233,19 @@ namespace PrideZa.Tests
                     Get<TextBox>(f, "txtConfirmPassword").Text = "nex";
                     Click(f, "itmSave");
                     Assert.True(f.Visible);
+                    // After a refused save, closing still asks, and a refused Yes keeps the form.
+                    f.Close();
+                    Assert.True(f.Visible);
                     Get<TextBox>(f, "txtConfirmPassword").Text = "new";
+                    // A file that is not there yet cannot be re-keyed: the error is shown.
+                    Get<TextBox>(f, "txtDBLocation").Text = Path.Combine(_dir, "missing.lce");
+                    Click(f, "itmSave");
+                    Assert.True(f.Visible);
+                    Get<TextBox>(f, "txtDBLocation").Text = other;
                     Click(f, "itmSave");
                 },
-                Says("PasswordsDontMatch"));
+                Says("PasswordsDontMatch"), box => box.DialogResult = DialogResult.Yes, Says("PasswordsDontMatch"),
+                box => { Assert.Equal(Core.I18nUtils.GetString("Errors", "ErrorSaving"), box.Text); box.DialogResult = DialogResult.OK; });
 
             Restart();
             IDbProvider db = DalConfigurationManager.Provider;
@@ -269,11 +279,15 @@ namespace PrideZa.Tests
         [Fact]
         public void IconListKeepsItsImages()
         {
+            // Looked up before anything has built the map, as at a fresh start.
+            typeof(WinMobileUtils).GetField("_iconMap", Any).SetValue(null, null);
+            int position = WinMobileUtils.GetImagePosition("none");
             WinMobileUtils.BuildIconMap();
             using (var bmp = new Bitmap(32, 32))
             using (Graphics g = Graphics.FromImage(bmp))
             {
                 Assert.True(WinMobileUtils.IconMap["default"] > 1);
+                Assert.Equal(WinMobileUtils.IconMap["default"], position);
                 foreach (int index in WinMobileUtils.IconMap.Values)
                     WinMobileUtils.TemplateImages.Draw(g, 0, 0, index);
             }

@@ -226,7 +226,7 @@ namespace PrideZa {
             BlockUIContainer line = new BlockUIContainer(
                 new System.Windows.Shapes.Line() {
                     X1 = 1,
-                    Fill = Brushes.DarkBlue,
+                    Stroke = Brushes.DarkBlue,
                     Stretch = Stretch.Fill
                 }
             );
@@ -323,7 +323,7 @@ namespace PrideZa {
 
             BlockUIContainer line = new BlockUIContainer(
                 new System.Windows.Shapes.Line() { X1 = 1,
-                    Fill = Brushes.DarkBlue,
+                    Stroke = Brushes.DarkBlue,
                     Stretch = Stretch.Fill
                 }
             );

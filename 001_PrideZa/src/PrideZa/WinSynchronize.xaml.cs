@@ -179,7 +179,7 @@ namespace PrideZa
                             frmPassword.Owner = this;
                             // Null from ShowDialog counts as cancel here, so the merge only
                             // continues when the prompt returns true.
-                            if (!frmPassword.ShowDialog() ?? true) return;
+                            if (!frmPassword.ShowDialog() ?? true) { File.Delete(tempPath); return; }
                             // load database
                             remoteProvider = (XmlProvider)frmPassword.DatabaseProvider;
                         }
@@ -212,9 +212,7 @@ namespace PrideZa
                         // device does not have a copy of the database
                         // copy local database to mobile device
                         CopyLocalToDevice(localProvider, remoteInfo);
-                        // The cast assumes the local provider is file based; any other provider
-                        // throws and is reported by the general catch below.
-                        _logger.Log(I18nUtils.GetString("DeviceSync", "CopiedLocalToDeviceFmt", ((FileBasedDatabase)localProvider).FileName, remoteInfo.FullName), StatusMessage.StatusMessageType.Success);
+                        _logger.Log(I18nUtils.GetString("DeviceSync", "CopiedLocalToDeviceFmt", localProvider.FileName, remoteInfo.FullName), StatusMessage.StatusMessageType.Success);
                     }
                     // synchronize icons
                     if (includeIcons)
@@ -252,7 +250,7 @@ namespace PrideZa
                         // Unlike the merge path, a null dialog result does not cancel here, so the
                         // import goes ahead with the re-keyed provider unless the prompt returns
                         // false.
-                        if (!frmPassword.ShowDialog() ?? false) return;
+                        if (!frmPassword.ShowDialog() ?? false) { File.Delete(tempPath); return; }
                         // load database
                         remoteProvider = (XmlProvider)frmPassword.DatabaseProvider;
 

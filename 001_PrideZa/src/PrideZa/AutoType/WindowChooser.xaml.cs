@@ -25,10 +25,10 @@ namespace PrideZa.AutoType
             set
             {
                 SetValue(AvailableWindowsProperty, value);
-                // The refresh button is shown only while the list has items and is collapsed when
-                // it is null or empty. This runs only through the CLR setter, not when the
-                // property is set by binding or SetValue.
-                btnRefreshWindows.Visibility = value != null && value.Any() ? Visibility.Visible : Visibility.Collapsed;
+                // A list set through the CLR setter is static, so the refresh button is collapsed.
+                // RefreshWindows stores the live list with SetValue, which keeps the button shown
+                // even when no windows are found.
+                btnRefreshWindows.Visibility = Visibility.Collapsed;
             }
         }
 
@@ -62,7 +62,7 @@ namespace PrideZa.AutoType
         {
             InitializeComponent();
 
-            // The static list is never refreshed here, and an empty list hides the refresh button.
+            // The static list is never refreshed, so the setter hides the refresh button.
             AvailableWindows = availableWindows;
         }
 
@@ -88,7 +88,7 @@ namespace PrideZa.AutoType
             {
                 // Any failure while listing windows is shown to the user as an alert, and the
                 // previous list stays in place.
-                AvailableWindows = AutoTypeRecorder.GetWindows();
+                SetValue(AvailableWindowsProperty, AutoTypeRecorder.GetWindows());
             }
             catch (Exception ex)
             {

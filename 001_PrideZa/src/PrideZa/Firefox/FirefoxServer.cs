@@ -124,7 +124,7 @@ namespace PrideZa.Firefox
                         RequestContext requestContext = new RequestContext(client.Client);
 
                         // store reference to client in map
-                        SocketMap[System.Threading.Thread.CurrentThread.ManagedThreadId] = client.Client;
+                        lock (SocketMap) { SocketMap[System.Threading.Thread.CurrentThread.ManagedThreadId] = client.Client; }
 
                         int StartTime = System.Environment.TickCount;
                         int bytesRead = 0;
@@ -350,7 +350,7 @@ namespace PrideZa.Firefox
                     outputObject.Add("existing", namesArray);
                 }
             }
-            catch (Exception ex) { _logger.Log(ex.Message, true); }
+            catch (Exception ex) { _logger.Log(ex.Message, true); outputObject.Add("error", ex.Message); }
 
             return outputObject.ToString();
         }
@@ -510,7 +510,9 @@ namespace PrideZa.Firefox
                         if (alreadyExists) { continue; }
 
                         // Generate an account name
-                        string acctName = Utils.GetNextAvailableName(stripURL(new Uri(url), true), cachedNames);
+                        Uri uri;
+                        if (!Uri.TryCreate(url, UriKind.Absolute, out uri)) { errors.Add("Invalid URL: " + url + "\n"); continue; }
+                        string acctName = Utils.GetNextAvailableName(stripURL(uri, true), cachedNames);
                         cachedNames.Add(acctName);
 
                         var acct = new AccountBase { Template = _websiteTemplate, Name = acctName, ParentID = importGroup.ID, Icon = "network" };
