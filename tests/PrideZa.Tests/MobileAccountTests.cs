@@ -258,16 +258,6 @@ namespace PrideZa.Tests
             };
         }
 
-        private static Action<Form> Reply(DialogResult answer, string caption)
-        {
-            return box =>
-            {
-                if (caption != null)
-                    Assert.Equal(Core.I18nUtils.GetString("Errors", caption), box.Text);
-                box.DialogResult = answer;
-            };
-        }
-
         [DllImport("libc")]
         private static extern int dup(int fd);
 

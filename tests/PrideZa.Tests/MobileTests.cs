@@ -244,8 +244,7 @@ namespace PrideZa.Tests
                     Get<TextBox>(f, "txtDBLocation").Text = other;
                     Click(f, "itmSave");
                 },
-                Says("PasswordsDontMatch"), box => box.DialogResult = DialogResult.Yes, Says("PasswordsDontMatch"),
-                box => { Assert.Equal(Core.I18nUtils.GetString("Errors", "ErrorSaving"), box.Text); box.DialogResult = DialogResult.OK; });
+                Says("PasswordsDontMatch"), Reply(DialogResult.Yes, null), Says("PasswordsDontMatch"), Reply(DialogResult.OK, "ErrorSaving"));
 
             Restart();
             IDbProvider db = DalConfigurationManager.Provider;
@@ -391,6 +390,17 @@ namespace PrideZa.Tests
             {
                 Get<TextBox>(f, "txtName").Text = name;
                 Click(f, "itmSave");
+            };
+        }
+
+        // Answers a dialog, checking its error caption when one is given.
+        internal static Action<Form> Reply(DialogResult answer, string caption)
+        {
+            return box =>
+            {
+                if (caption != null)
+                    Assert.Equal(Core.I18nUtils.GetString("Errors", caption), box.Text);
+                box.DialogResult = answer;
             };
         }
 
