@@ -1,8 +1,0 @@
-namespace PrideZa.Core
-{
-    public enum EncryptionProviders
-    {
-        None,
-        Aes256
-    } 
-}
