@@ -66,7 +66,7 @@ namespace PrideZa.Core
         public GroupBase()
         {
             ID = Utils.GenID(true);
-            Icon = "folder_closed";
+            Icon = Constants.DefaultGroupIcon;
             Groups = new List<IGroup>();
             Accounts = new List<IAccount>();
         }
