@@ -38,11 +38,11 @@ namespace PrideZa.Core
 
             Regex regExp = new Regex("^(?:(?![^:@]+:[^:@/]*@)([^:/?#.]+):)?(?://)?((?:(([^:@]*):?([^:@]*))?@)?([^:/?#]*)(?::(\\d*))?)(((/(?:[^?#](?![^?#/]*\\.[^?#/.]+(?:[?#]|$)))*/?)?([^?#/]*))(?:\\?([^#]*))?(?:#(.*))?)");         
 
-            var m = regExp.Match(url.ToString());
+            var m = regExp.Match(url);
             if (m.Success) {                
                 // Group 0 is the whole match, which is why the field list starts with "source" and
                 // has 14 entries.
-                for (int i = 0; i < 14; i++) {
+                for (int i = 0; i < fields.Length; i++) {
                     System.Text.RegularExpressions.Group group = m.Groups[i];
                     
                     if (group.Success)
@@ -87,7 +87,7 @@ namespace PrideZa.Core
             Port = dictionary.TryGetValue("port", out portValue) && portValue != "*" && int.TryParse(portValue, out portOut) ? portOut : -1;
         }
 
-        public string getAuthority()
+        public string GetAuthority()
         {
             var authority = new StringBuilder();
             if (UserInfo != "*")
