@@ -108,27 +108,18 @@ namespace PrideZa.Core
         protected byte[] Process(byte[] input, BufferedBlockCipher bufferedBlockCipher, ICipherParameters cipherParameters, bool forEncryption)
         {
             bufferedBlockCipher.Init(forEncryption, cipherParameters);
-            int inputOffset = 0;
-            int inputLength = input.Length;
-            int outputLength = bufferedBlockCipher.GetOutputSize(inputLength);
-            byte[] output = new byte[outputLength];
-            int outputOffset = 0;
-            int count = 0;
-            int count1 = bufferedBlockCipher.ProcessBytes(input, inputOffset, inputLength, output, outputOffset);
-            outputOffset += count1;
-            count += count1;
-            int count2 = bufferedBlockCipher.DoFinal(output, outputOffset);
-            outputOffset += count2;
-            count += count2;
+            byte[] output = new byte[bufferedBlockCipher.GetOutputSize(input.Length)];
+            int count = bufferedBlockCipher.ProcessBytes(input, 0, input.Length, output, 0);
+            count += bufferedBlockCipher.DoFinal(output, count);
             if (count == output.Length)
             {
                 return output;
             }
             else
             {
-                byte[] buffer2 = new byte[count];
-                Array.Copy(output, 0, buffer2, 0, count);
-                return buffer2;
+                byte[] trimmed = new byte[count];
+                Array.Copy(output, 0, trimmed, 0, count);
+                return trimmed;
             }
         }
 
