@@ -215,7 +215,7 @@ namespace PrideZa.Core
                 {
                     try
                     {
-                        acct.Fields.Add(Core.FieldBase.FromXElement(fieldNode));
+                        acct.Fields.Add(FieldBase.FromXElement(fieldNode));
                     }
                     catch
                     {

@@ -47,8 +47,7 @@ namespace PrideZa.Core
             {
                 if (x.Value is IField && y.Value is IField)
                 {
-                    int a = ((IField)x.Value).SortIndex;
-                    return a.CompareTo(((IField)y.Value).SortIndex);
+                    return ((IField)x.Value).SortIndex.CompareTo(((IField)y.Value).SortIndex);
                 }
                 if (x.Key is int && y.Key is int)
                 {

@@ -38,9 +38,7 @@ namespace PrideZa.Core
 
 		public static string GetString(string bundle, string key, params string[] formatArguments)
 		{
-			string value = GetString(bundle, key);
-			string formattedString = string.Format(value, formatArguments);
-			return formattedString;
+			return string.Format(GetString(bundle, key), formatArguments);
 		}
 	}
 }

@@ -22,7 +22,7 @@ namespace PrideZa.Core
         [Obsolete("Use Exceptions property instead")]
         public List<string> Errors
         {
-            get { return Exceptions.Select(new Func<Exception, string>((ex) => { return ex.Message; })).ToList(); }
+            get { return Exceptions.Select(ex => ex.Message).ToList(); }
             private set { Exceptions.Add(new Exception()); }
         }
 

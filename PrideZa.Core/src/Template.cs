@@ -81,7 +81,7 @@ namespace PrideZa.Core
                 {
                     try
                     {
-                        t.Fields.Add(Core.FieldBase.FromXElement(fieldNode));
+                        t.Fields.Add(FieldBase.FromXElement(fieldNode));
                     }
                     catch
                     {

@@ -16,7 +16,7 @@ namespace PrideZa.Core.AutoType
         {
             // An empty key string yields nothing; otherwise the command is written as "{Keys:...}"
             // followed by a newline.
-            return (Keys.Length > 0 ? string.Format("{{Keys:{0}}}" + "\n", this.Keys) : "");
+            return (Keys.Length > 0 ? string.Format("{{Keys:{0}}}\n", this.Keys) : "");
         }
     }
 }
