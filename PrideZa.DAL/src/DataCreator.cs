@@ -250,7 +250,7 @@ namespace PrideZa.DAL
             // would drop the third. Passing one would leave out Code.
             for (var i = 0; i < fieldsLength && i < valuesLength; i++)
             {
-                var fieldInfo = fields[ i ];
+                var templateField = fields[ i ];
 
                 // A new FieldBase is created for each value, so the record never shares field
                 // objects with the template. SortIndex is set to the loop position, so gaps in the
@@ -259,9 +259,9 @@ namespace PrideZa.DAL
                 record.Fields.Add(
                     new FieldBase
                         {
-                            Name = fieldInfo.Name,
+                            Name = templateField.Name,
                             SortIndex = i, 
-                            Meta = fieldInfo.Meta,
+                            Meta = templateField.Meta,
                             Value = fieldValues[ i ]
                         });
             }

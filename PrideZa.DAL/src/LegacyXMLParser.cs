@@ -111,21 +111,21 @@ namespace PrideZa.DAL
                     // entry or a skipped field leaves no gap: fields A, autotype, B get indexes 0
                     // and 1.
                     int i = 0;
-                    foreach (var field in fields)
+                    foreach (var fieldElement in fields)
                     {
                         try
                         {
-                            var f = ParseField(field);
+                            var field = ParseField(fieldElement);
                             // An "autotype" field, in any case, becomes the account's autotype
                             // settings instead of a visible field.
-                            if (f.Name.Equals("autotype", StringComparison.InvariantCultureIgnoreCase))
+                            if (field.Name.Equals("autotype", StringComparison.InvariantCultureIgnoreCase))
                             {
-                                account.AutoTypeConfig = new Core.AutoType.AutoTypeConfiguration(f.Value);
+                                account.AutoTypeConfig = new Core.AutoType.AutoTypeConfiguration(field.Value);
                             }
                             else
                             {
-                                f.SortIndex = i++;
-                                account.Fields.Add(f);
+                                field.SortIndex = i++;
+                                account.Fields.Add(field);
                             }
                         }
                         catch (Exception e)
@@ -167,13 +167,13 @@ namespace PrideZa.DAL
                     // Field order within a template is kept the same way as for accounts, starting
                     // again at zero.
                     int i = 0;
-                    foreach (var field in fields)
+                    foreach (var fieldElement in fields)
                     {
                         try
                         {
-                            var f = ParseField(field);
-                            f.SortIndex = i++;
-                            template.Fields.Add(f);
+                            var field = ParseField(fieldElement);
+                            field.SortIndex = i++;
+                            template.Fields.Add(field);
                         }
                         catch (Exception e)
                         {
@@ -204,8 +204,8 @@ namespace PrideZa.DAL
             IField field = new FieldBase{Value = fieldElement.Value.HtmlDecode()};
 
             //Determine meta data
-            var names = fieldElement.Attribute("name");
-            var fieldName = (names == null ? fieldElement.Value : names.Value).HtmlDecode();
+            var nameAttribute = fieldElement.Attribute("name");
+            var fieldName = (nameAttribute == null ? fieldElement.Value : nameAttribute.Value).HtmlDecode();
 
             string cleanedName;
 
