@@ -61,23 +61,16 @@ namespace PrideZa.DAL
             IEncryptionService encryptionService;
             // If building the chosen encryption service throws, the error reaches the caller, so a
             // file meant to be encrypted is never read or written as plain UTF-8.
-            try
+            switch (encryptionAlgorithm)
             {
-                switch (encryptionAlgorithm)
-                {
-                    case EncryptionProviders.Aes256:
-                        encryptionService = new Aes256EncryptionService();
-                        break;
-                    case EncryptionProviders.None:
-                    // Unknown enum values are treated like None, so they get no encryption.
-                    default:
-                        encryptionService = new NullEncryptionService();
-                        break;
-                }
-            }
-            catch
-            {
-                throw;
+                case EncryptionProviders.Aes256:
+                    encryptionService = new Aes256EncryptionService();
+                    break;
+                case EncryptionProviders.None:
+                // Unknown enum values are treated like None, so they get no encryption.
+                default:
+                    encryptionService = new NullEncryptionService();
+                    break;
             }
 
             // The type picks the store; XML and any other type give an XmlProvider.
