@@ -54,11 +54,11 @@ namespace PrideZa.DAL
                 // Create a new IV
 
                 // Create a new cryptography instance
-                using (var aes = RandomNumberGenerator.Create())
+                using (var rng = RandomNumberGenerator.Create())
                 {
                     // A missing file gets a fresh random IV; it is first written to disk by the
                     // first ImportDatabase or CreateDatabase call.
-                    aes.GetBytes(iv);
+                    rng.GetBytes(iv);
                 }
                 _logger.Log("Created IV: " + iv.Aggregate("", (items, item) => items + "-" + item));
             }
@@ -77,11 +77,11 @@ namespace PrideZa.DAL
             // Every change below reads the whole file, edits it in memory and rewrites it from
             // scratch through ImportDatabase.
             var contents = ReadDatabase();
-            var newIds = contents.Accounts.Select(a => a.ID);
+            var existingIds = contents.Accounts.Select(a => a.ID);
 
-            // This is a lazy query over newIds, which is itself lazy over contents.Accounts; it is
-            // evaluated again by the foreach and again by AddRange.
-            var accountsToAdd = accounts.Where(a => !newIds.Contains(a.ID));
+            // This is a lazy query over existingIds, which is itself lazy over contents.Accounts; it
+            // is evaluated again by the foreach and again by AddRange.
+            var accountsToAdd = accounts.Where(a => !existingIds.Contains(a.ID));
 
             // ParentID may hold either a group ID or a group name, because the file stores account
             // parents by group name; both are resolved to an ID.
@@ -148,8 +148,8 @@ namespace PrideZa.DAL
         {
             var accounts = new List<IAccount>();
 
-            using (var ms = GetDatabaseStream())
-            using (var sr = new StreamReader(ms))
+            using (var stream = GetDatabaseStream())
+            using (var sr = new StreamReader(stream))
             {
                 string currLine;
                 var serializer = new JsonSerializer();
@@ -192,9 +192,9 @@ namespace PrideZa.DAL
         public override void AddGroups(IEnumerable<IGroup> groups, ILogProvider logger)
         {
             var contents = ReadDatabase();
-            var newGroupIds = contents.Groups.Select(g => g.ID);
+            var existingGroupIds = contents.Groups.Select(g => g.ID);
 
-            contents.Groups.AddRange(groups.Where(g => !newGroupIds.Contains(g.ID)));
+            contents.Groups.AddRange(groups.Where(g => !existingGroupIds.Contains(g.ID)));
 
             ImportDatabase(contents, logger);
         }
@@ -220,20 +220,20 @@ namespace PrideZa.DAL
         {
             var contents = ReadDatabase();
 
-            // Flatten the group list to allow for searching it
-            var flattenedGroups = PrideZaBLL.ArrangeGroups(contents.Groups).ToList();
+            // Arrange the group list into a tree to allow for searching it
+            var rootGroups = PrideZaBLL.ArrangeGroups(contents.Groups).ToList();
 
             // Recursively find the group
-            IGroup groupToFind = null;
-            foreach (var g in flattenedGroups)
+            IGroup foundGroup = null;
+            foreach (var g in rootGroups)
             {
-                groupToFind = g.FindGroup(group.ID);
-                if (groupToFind != null)
+                foundGroup = g.FindGroup(group.ID);
+                if (foundGroup != null)
                     break;
             }
 
             // Flatten this group with its subgroups
-            var actualGroups = groupToFind.Flatten();
+            var actualGroups = foundGroup.Flatten();
 
             // Get their IDs
             var groupIds = actualGroups.Select(g => g.ID);
@@ -274,8 +274,8 @@ namespace PrideZa.DAL
         {
             var groups = new List<IGroup>();
 
-            using (var ms = GetDatabaseStream())
-            using (var sr = new StreamReader(ms))
+            using (var stream = GetDatabaseStream())
+            using (var sr = new StreamReader(stream))
             {
                 string currLine;
                 var serializer = new JsonSerializer();
@@ -312,9 +312,9 @@ namespace PrideZa.DAL
         public override void AddTemplates(IEnumerable<ITemplate> templates, ILogProvider logger)
         {
             var contents = ReadDatabase();
-            var newIds = contents.Templates.Select(t => t.ID);
+            var existingIds = contents.Templates.Select(t => t.ID);
 
-            contents.Templates.AddRange(templates.Where(t => !newIds.Contains(t.ID)));
+            contents.Templates.AddRange(templates.Where(t => !existingIds.Contains(t.ID)));
 
             ImportDatabase(contents, logger);
         }
@@ -350,8 +350,8 @@ namespace PrideZa.DAL
         {
             var templates = new List<ITemplate>();
 
-            using (var ms = GetDatabaseStream())
-            using (var sr = new StreamReader(ms))
+            using (var stream = GetDatabaseStream())
+            using (var sr = new StreamReader(stream))
             {
                 string currLine;
                 var serializer = new JsonSerializer();
@@ -443,8 +443,8 @@ namespace PrideZa.DAL
             var success = false;
             try
             {
-                using (var fileStream = GetDatabaseStream())
-                using (var sr = new StreamReader(fileStream))
+                using (var stream = GetDatabaseStream())
+                using (var sr = new StreamReader(stream))
                 {
                     // Read the first line of the file - if it ends in "PrideZa", our decryption is working
                     var currLine = sr.ReadLine();
@@ -500,9 +500,7 @@ namespace PrideZa.DAL
             var fileStream = File.OpenRead(_filename);
             // Skips the 16-byte plaintext IV so that decryption starts at the ciphertext.
             fileStream.Seek(16, SeekOrigin.Begin);
-            var ms = _encryptionService.Decrypt(fileStream);
-
-            return ms;
+            return _encryptionService.Decrypt(fileStream);
         }
 
         /// <summary>
@@ -510,10 +508,10 @@ namespace PrideZa.DAL
         /// </summary>
         public override void CreateDatabase()
         {
-            var di = new FileInfo(_filename);
-            if (!di.Directory.Exists)
+            var file = new FileInfo(_filename);
+            if (!file.Directory.Exists)
             {
-                di.Directory.Create();
+                file.Directory.Create();
             }
             // An empty database still gets the IV, the header lines and the end marker, so
             // CheckPassword succeeds on it.
@@ -553,8 +551,8 @@ namespace PrideZa.DAL
                 var groups = new List<IGroup>();
                 var templates = new List<ITemplate>();
 
-                using (var ms = GetDatabaseStream())
-                using (var sr = new StreamReader(ms))
+                using (var stream = GetDatabaseStream())
+                using (var sr = new StreamReader(stream))
                 {
                     string currLine;
                     var serializer = new JsonSerializer();
@@ -572,8 +570,7 @@ namespace PrideZa.DAL
                                     groups.Add(JSONConverters.JSONToGroup(serializer, currLine.Substring(3)));
                                     break;
                                 case "acc":
-                                    var account = JSONConverters.JSONToAccount(serializer, currLine.Substring(3));
-                                    accounts.Add(account);
+                                    accounts.Add(JSONConverters.JSONToAccount(serializer, currLine.Substring(3)));
                                     break;
                                 case "typ":
                                     templates.Add(JSONConverters.JSONToTemplate(serializer, currLine.Substring(3)));

@@ -1307,14 +1307,12 @@ namespace PrideZa.DAL
         /// </summary>
         public override DatabaseContents ReadDatabase()
         {
-            DatabaseContents dbContents = new DatabaseContents
+            return new DatabaseContents
             {
                 Accounts = GetAccounts(),
                 Groups = GetGroups(),
                 Templates = GetTemplates()
             };
-
-            return dbContents;
         }
 
         /// <summary>
@@ -1410,13 +1408,13 @@ namespace PrideZa.DAL
 
                     // These rows are what CheckPassword reads later. The version comes from the
                     // running build, and its value must parse as a Version.
-                    var kp = new Dictionary<string, object>
+                    var metaRows = new Dictionary<string, object>
                     {
                         { "version", Constants.GetVersion().ToString() },
                         { "platform", "WPF" }
                     };
 
-                    foreach (var kvp in kp)
+                    foreach (var kvp in metaRows)
                     {
                         command.Parameters["@name"].Value = _encryptionService.EncryptString(kvp.Key);
                         command.Parameters["@value"].Value = _encryptionService.EncryptObject(kvp.Value);

@@ -107,7 +107,7 @@ namespace PrideZa.DAL
                 {
                     // A group with no parentid element throws here; it is caught and skipped, so
                     // it is left out of the result.
-                    if (Convert.ToString(e.Element("parentid").Value) == parentId)
+                    if (e.Element("parentid").Value == parentId)
                     {
                         groups.Add(GroupBase.FromXElement(e));
                     }
@@ -126,7 +126,7 @@ namespace PrideZa.DAL
             {
                 try
                 {
-                    if (Convert.ToString(e.Element("parentid").Value) == parentId)
+                    if (e.Element("parentid").Value == parentId)
                     {
                         accounts.Add(AccountBase.FromXElement(e));
                     }
@@ -163,10 +163,10 @@ namespace PrideZa.DAL
             var contents = ReadDatabase();
             // This is a lazy query over contents.Accounts, and it is run again for each candidate.
             // Incoming accounts whose ID is already stored are skipped; the stored copy is kept.
-            var newIds = contents.Accounts.Select(a => a.ID);
+            var existingIds = contents.Accounts.Select(a => a.ID);
             // Duplicates within the incoming set itself are not filtered, because the query only
             // checks IDs that were already stored.
-            contents.Accounts.AddRange(accounts.Where(a => !newIds.Contains(a.ID)));
+            contents.Accounts.AddRange(accounts.Where(a => !existingIds.Contains(a.ID)));
             SaveDatabase(contents, logger);
         }
 
@@ -261,8 +261,8 @@ namespace PrideZa.DAL
         public void AddGroups(IEnumerable<IGroup> groups, ILogProvider logger)
         {
             var contents = ReadDatabase();
-            var newGroupIds = contents.Groups.Select(g => g.ID);
-            contents.Groups.AddRange(groups.Where(g => !newGroupIds.Contains(g.ID)));
+            var existingGroupIds = contents.Groups.Select(g => g.ID);
+            contents.Groups.AddRange(groups.Where(g => !existingGroupIds.Contains(g.ID)));
             SaveDatabase(contents, logger);
         }
 
@@ -289,20 +289,20 @@ namespace PrideZa.DAL
             // must determine all id's prior to removing the groups, because if the 
             // group structure is not normalized (old version), RemoveAll could remove
             // the parent(s).
-            var projected = PrideZaBLL.ArrangeGroups(contents.Groups, null);
+            var rootGroups = PrideZaBLL.ArrangeGroups(contents.Groups);
             // Stays null if no match is found, in which case the Flatten call below throws.
-            IGroup actual = null;
-            foreach (var proj in projected)
+            IGroup found = null;
+            foreach (var rootGroup in rootGroups)
             {
-                actual = ((IGroup)proj).FindGroup(group.ID);
-                if (actual != null)
+                found = rootGroup.FindGroup(group.ID);
+                if (found != null)
                 {
                     break;
                 }
             }
 
             // The group and all its descendants are removed together.
-            IEnumerable<IGroup> groupsToRemove = actual.Flatten();
+            IEnumerable<IGroup> groupsToRemove = found.Flatten();
 
             var groupIds = groupsToRemove.Select(g => g.ID);
             // The IDs are taken from the tree found above, before anything is removed from the
@@ -366,10 +366,10 @@ namespace PrideZa.DAL
         public void AddTemplates(IEnumerable<ITemplate> templates, ILogProvider logger)
         {
             var contents = ReadDatabase();
-            var newIds = contents.Templates.Select(t => t.ID);
+            var existingIds = contents.Templates.Select(t => t.ID);
             // Same rule as AddAccounts: IDs already stored are kept, and incoming duplicates are
             // skipped.
-            contents.Templates.AddRange(templates.Where(t => !newIds.Contains(t.ID)));
+            contents.Templates.AddRange(templates.Where(t => !existingIds.Contains(t.ID)));
             SaveDatabase(contents, logger);
         }
 
@@ -484,7 +484,7 @@ namespace PrideZa.DAL
                     // The text is trimmed of whitespace and then of NUL characters, which can pad
                     // decrypted data, before parsing; it must be XML with the "prideza" root, so
                     // other XML files are not taken for a vault.
-                    if (XDocument.Parse(fileContents.Trim().Trim(Convert.ToChar("\0"))).Element("prideza") == null)
+                    if (XDocument.Parse(fileContents.Trim().Trim('\0')).Element("prideza") == null)
                     {
                         return false;
                     }
@@ -558,14 +558,12 @@ namespace PrideZa.DAL
             var xGroups = prideza.Element("groups").Elements("group");
             var groups = xGroups.Select(x => GroupBase.FromXElement(x));
 
-            var contents = new DatabaseContents
+            return new DatabaseContents
             {
                 Accounts = accounts.ToList(),
                 Templates = templates.ToList(),
                 Groups = groups.ToList()
             };
-
-            return contents;
         }
 
         /// <summary>
@@ -600,7 +598,7 @@ namespace PrideZa.DAL
                 {
                     // This mirrors CheckPassword: whitespace and NUL padding are trimmed before
                     // parsing.
-                    returnValue = XDocument.Parse(fileContents.Trim().Trim(Convert.ToChar("\0")));
+                    returnValue = XDocument.Parse(fileContents.Trim().Trim('\0'));
                 }
                 else
                 {
@@ -655,7 +653,7 @@ namespace PrideZa.DAL
 
             prideza.Add(meta);
 
-            Int32 count = 0;
+            int count = 0;
             XElement accounts = new XElement("accounts");
             prideza.Add(accounts);
             foreach (var a in contents.Accounts)
