@@ -106,7 +106,7 @@ namespace PrideZa.Mobile
             if (ValidateSettings())
             {
                 IDbProvider provider = DalConfigurationManager.Provider;
-                string fileName = provider.FileName;
+                string oldFileName = provider.FileName;
                 provider.FileName = txtDBLocation.Text;
 
                 // The password is changed only when it differs, and after FileName has already
@@ -120,7 +120,7 @@ namespace PrideZa.Mobile
                     }
                     catch (Exception ex)
                     {
-                        provider.FileName = fileName;
+                        provider.FileName = oldFileName;
                         MessageBox.Show(ex.Message, I18nUtils.GetString("Errors", "ErrorSaving"), MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
                         return;
                     }
