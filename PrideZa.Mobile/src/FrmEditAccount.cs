@@ -93,15 +93,15 @@ namespace PrideZa.Mobile
 
             itmAddField.Click += (s, e) =>
             {
-                using (FrmEditField field = new FrmEditField(this, Account.Fields))
+                using (FrmEditField editField = new FrmEditField(this, Account.Fields))
                 {
-                    if (field.ShowDialog() == DialogResult.OK)
+                    if (editField.ShowDialog() == DialogResult.OK)
                     {
                         // SortIndex is the count before adding, so with 3 fields the new one gets
                         // index 3.
-                        Core.IField f = new FieldBase()
+                        IField f = new FieldBase()
                         {
-                            Name = field.FieldName,
+                            Name = editField.FieldName,
                             SortIndex = Account.Fields.Count
                         };
 
@@ -117,7 +117,7 @@ namespace PrideZa.Mobile
             groups.Insert(0, new GroupBase() { Name = I18nUtils.GetString("Strings", "None"), ID = null, ParentID = null });
             bsGroups = new BindingSource() { DataMember = "ID" };
 
-            foreach (Core.IGroup group in groups)
+            foreach (IGroup group in groups)
             {
                 bsGroups.Add(group);
             }
@@ -193,7 +193,7 @@ namespace PrideZa.Mobile
             {
                 bool exists = false;
 
-                foreach (Core.ITemplate template in templates)
+                foreach (ITemplate template in templates)
                 {
                     if (template.ID == Account.Template.ID)
                     {
@@ -297,7 +297,7 @@ namespace PrideZa.Mobile
                 // "y" has a descender, so the measured height covers a full line of text.
                 fontHeight = (int)Math.Ceiling(gfx.MeasureString("y", fieldNameFont).Height);
 
-                foreach (Core.IField field in Account.Fields)
+                foreach (IField field in Account.Fields)
                 {
                     string fieldName = field.Name;
                     string fieldValue = field.Value;
