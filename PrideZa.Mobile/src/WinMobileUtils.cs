@@ -68,7 +68,7 @@ namespace PrideZa.Mobile {
       int index = 0;
       // An unknown name falls back to the "default" entry, then to -1 if that is missing too.
       if (!IconMap.TryGetValue(imageName, out index))
-        if (!IconMap.TryGetValue("default", out index))
+        if (!IconMap.TryGetValue(Constants.DefaultIcon, out index))
           index = -1;
 
       return index;
