@@ -7,7 +7,7 @@ using PrideZa.Core;
 
 namespace PrideZa.Mobile
 {
-    public partial class FrmEditType : System.Windows.Forms.Form
+    public partial class FrmEditType : Form
     {
         /// <summary>
         /// When true, the duplicate name check runs only once the name is changed, so the

@@ -332,7 +332,7 @@ namespace PrideZa.Mobile
             // and Back becomes Exit.
             if (showParent && !string.IsNullOrEmpty(groupId)) // Show parent of the current group
             {
-                IGroup g = (IGroup)DalConfigurationManager.Provider.GetGroupByID(groupId);
+                IGroup g = DalConfigurationManager.Provider.GetGroupByID(groupId);
                 currentGroupId = g.ParentID;
             }
             else

@@ -109,7 +109,7 @@ namespace PrideZa.Mobile
                                 // Returning to page 2 keeps the location page current, so pressing
                                 // Finish again retries the whole setup step.
                                 currentPage--;
-                                MessageBox.Show(I18nUtils.GetString("Errors", "ErrorCreatingDBFmt", new string[] { ex.Message }), I18nUtils.GetString("Errors", "Error"), MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
+                                MessageBox.Show(I18nUtils.GetString("Errors", "ErrorCreatingDBFmt", ex.Message), I18nUtils.GetString("Errors", "Error"), MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
                             }
 
                             break;

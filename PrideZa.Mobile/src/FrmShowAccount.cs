@@ -201,7 +201,7 @@ namespace PrideZa.Mobile
                             // the button sits at Left + 134.
                             lblFieldValue.Width = lblTypeValue.Width - 18;
 
-                            ImageButton btnShowHide = new ImageButton(Resources.peek_16x16) { Size = new System.Drawing.Size(18, 18), Location = new Point(lblFieldValue.Left + lblFieldValue.Width + 2, newTop) };
+                            ImageButton btnShowHide = new ImageButton(Resources.peek_16x16) { Size = new Size(18, 18), Location = new Point(lblFieldValue.Left + lblFieldValue.Width + 2, newTop) };
                             // Each button's handler captures this row's own local copy, so it
                             // reveals that row's value.
                             string hiddenText = fieldValue;
@@ -213,7 +213,7 @@ namespace PrideZa.Mobile
                         {
                             lblFieldValue.Width = lblTypeValue.Width - 18;
 
-                            ImageButton btnCall = new ImageButton(Resources.phone_16x16) { Size = new System.Drawing.Size(18, 18), Location = new Point(lblFieldValue.Left + lblFieldValue.Width + 2, newTop) };
+                            ImageButton btnCall = new ImageButton(Resources.phone_16x16) { Size = new Size(18, 18), Location = new Point(lblFieldValue.Left + lblFieldValue.Width + 2, newTop) };
                             string numberToCall = fieldValue;
                             btnCall.Click += (sender, e) => { MakeCall(numberToCall); };
                             Controls.Add(btnCall);

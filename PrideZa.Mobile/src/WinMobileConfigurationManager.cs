@@ -77,14 +77,12 @@ namespace PrideZa.Mobile
                     null);
             }
 
-            var config = new WinMobileConfigurationManager
+            return new WinMobileConfigurationManager
             {
                 Provider = provider,
                 FirstRun = !File.Exists(provider.FileName),
                 Language = settings.Language,
             };
-
-            return config;
         }
 
         private static string GetSettingsFilePath()
@@ -92,9 +90,7 @@ namespace PrideZa.Mobile
             // Settings.xml always sits next to the program rather than in a user folder.
             string location = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 
-            string settingsFile = Path.Combine(location, "Settings.xml");
-
-            return settingsFile;
+            return Path.Combine(location, "Settings.xml");
         }
 
         public static SerializedSettings LoadSettings()
@@ -110,14 +106,13 @@ namespace PrideZa.Mobile
                     XElement rootelement = doc.Element("configuration");
                     XElement settingselement = rootelement.Element("settings");
                     var settingslist = settingselement.Elements("setting");
-                    String tmpvalue;
                     foreach (XElement element in settingslist)
                     {
                         // A setting element without a "value" or "name" attribute throws here, and
                         // the catch below discards every setting read after that point.
-                        tmpvalue = element.Attribute("value").Value;
-                        if (tmpvalue.Length > 0)
-                            _settings.Add(element.Attribute("name").Value, tmpvalue);
+                        string value = element.Attribute("value").Value;
+                        if (value.Length > 0)
+                            _settings.Add(element.Attribute("name").Value, value);
                     }
 
                     XElement dblocation = rootelement.Element("DBLocation");
@@ -175,8 +170,7 @@ namespace PrideZa.Mobile
 
             XElement settings = new XElement("settings");
             rootElement.Add(settings);
-            int i;
-            for (i = 0; i < _settings.Count; i++)
+            for (int i = 0; i < _settings.Count; i++)
             {
                 // An entry keyed "Password" is never written to the settings file.
                 if (_settings.GetKey(i) != "Password")
@@ -192,21 +186,21 @@ namespace PrideZa.Mobile
             // file saved.
             configXml.Save(file);
 
-            RegistryKey k = Registry.CurrentUser.CreateSubKey("PrideZa");
+            RegistryKey key = Registry.CurrentUser.CreateSubKey("PrideZa");
             try
             {
                 // The registry path comes from the global provider, not from config.Provider, so
                 // the two can differ after a save.
-                k.SetValue("DBLocation", DalConfigurationManager.Provider.FileName);
-                var iconLocation = Path.Combine(Core.Utils.GetApplicationPath(), "Icons");
-                k.SetValue("IconLocation", iconLocation);
-                k.SetValue("LCMobileVersion", Constants.GetVersion().ToString(4));
+                key.SetValue("DBLocation", DalConfigurationManager.Provider.FileName);
+                var iconLocation = Path.Combine(Utils.GetApplicationPath(), "Icons");
+                key.SetValue("IconLocation", iconLocation);
+                key.SetValue("LCMobileVersion", Constants.GetVersion().ToString(4));
             }
             finally
             {
                 // Dispose runs even when SetValue throws, so the registry handle is always
                 // released.
-                if (k != null) k.Dispose();
+                if (key != null) key.Dispose();
             }
         }
     }
