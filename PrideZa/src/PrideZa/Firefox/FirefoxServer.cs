@@ -13,7 +13,6 @@ using System.Net.NetworkInformation;
 using System.Text.RegularExpressions;
 using System.Diagnostics;
 using System.Web;
-using Newtonsoft.Json.Converters;
 using System.IO;
 using System.Threading;
 
@@ -118,22 +117,22 @@ namespace PrideZa.Firefox
 
                     if (ClientConnected != null) { ClientConnected(this, EventArgs.Empty); }
 
-                    BackgroundWorker _worker = new BackgroundWorker();
-                    _worker.DoWork += delegate
+                    BackgroundWorker worker = new BackgroundWorker();
+                    worker.DoWork += delegate
                     {
                         RequestContext requestContext = new RequestContext(client.Client);
 
                         // store reference to client in map
-                        lock (SocketMap) { SocketMap[System.Threading.Thread.CurrentThread.ManagedThreadId] = client.Client; }
+                        lock (SocketMap) { SocketMap[Thread.CurrentThread.ManagedThreadId] = client.Client; }
 
-                        int StartTime = System.Environment.TickCount;
+                        int StartTime = Environment.TickCount;
                         int bytesRead = 0;
 
                         try
                         {
                             do
                             {
-                                if (System.Environment.TickCount > (StartTime + RequestTimeout)) { throw new FirefoxException("Request Timeout", 408); }
+                                if (Environment.TickCount > (StartTime + RequestTimeout)) { throw new FirefoxException("Request Timeout", 408); }
 
                                 try
                                 {
@@ -150,7 +149,7 @@ namespace PrideZa.Firefox
                                 catch (SocketException ex)
                                 {
                                     if (ex.SocketErrorCode == SocketError.WouldBlock || ex.SocketErrorCode == SocketError.IOPending || ex.SocketErrorCode == SocketError.NoBufferSpaceAvailable)
-                                    { System.Threading.Thread.Sleep(30); }
+                                    { Thread.Sleep(30); }
                                     else { throw; }
                                 }
                             } while (!requestContext.RequestBuffer.ReceiveFinished);
@@ -162,7 +161,7 @@ namespace PrideZa.Firefox
                             TerminateClient(requestContext, ffEx);
                         }
                     };
-                    _worker.RunWorkerAsync();
+                    worker.RunWorkerAsync();
                 }
             }
             catch (Exception ex) { Logger.Log("Socket error: " + ex.Message, true); }
@@ -191,8 +190,6 @@ namespace PrideZa.Firefox
         {
             try
             {
-                JsonSerializer serializer = new JsonSerializer();
-                serializer.Converters.Add(new StringEnumConverter());
                 FirefoxRequest request = JsonConvert.DeserializeObject<FirefoxRequest>(context.RequestBuffer.RequestBuilder.ToString());
 
                 string responseData = string.Empty;
@@ -232,7 +229,7 @@ namespace PrideZa.Firefox
 
                 Logger.Log(string.Format("  -[{0}]->", context.RemoteIP) + string.Format(" ({0} chars)", responseData.Length), StatusMessage.StatusMessageType.Other);
 
-                context.Socket.Send(System.Text.Encoding.UTF8.GetBytes(responseData));
+                context.Socket.Send(Encoding.UTF8.GetBytes(responseData));
 
             }
             catch (FirefoxException ffEx)
@@ -266,7 +263,7 @@ namespace PrideZa.Firefox
                 {
                     var accounts = DalConfigurationManager.Provider.GetAccounts().Where(a => a.Template.ID == _websiteTemplate.ID);
                     bool exists = false;
-                    string url = stripURL(new Uri(request.URL), false);
+                    string url = StripURL(new Uri(request.URL), false);
                     var fields = request.Fields;
 
                     foreach (var account in accounts)
@@ -327,7 +324,7 @@ namespace PrideZa.Firefox
                 }
                 else
                 {
-                    string suggested = Core.Utils.GetNextAvailableName(stripURL(requestUri, true), accounts.Select(a => a.Name));
+                    string suggested = Utils.GetNextAvailableName(StripURL(requestUri, true), accounts.Select(a => a.Name));
                     outputObject.Add("suggested", HttpUtility.UrlEncode(suggested).Replace('+', ' '));
                     JArray namesArray = new JArray();
 
@@ -441,7 +438,7 @@ namespace PrideZa.Firefox
             int i = -1;
             account.Fields.Add(new FieldBase { Name = "URL", Value = HttpUtility.UrlDecode(request.URL), Meta = FieldMetaData.Url, SortIndex = ++i });
 
-            var includedFields = request.Fields.Where(f => f.Include == true);
+            var includedFields = request.Fields.Where(f => f.Include);
 
             foreach (FirefoxRequest.RequestField field in includedFields)
             {
@@ -512,7 +509,7 @@ namespace PrideZa.Firefox
                         // Generate an account name
                         Uri uri;
                         if (!Uri.TryCreate(url, UriKind.Absolute, out uri)) { errors.Add("Invalid URL: " + url + "\n"); continue; }
-                        string acctName = Utils.GetNextAvailableName(stripURL(uri, true), cachedNames);
+                        string acctName = Utils.GetNextAvailableName(StripURL(uri, true), cachedNames);
                         cachedNames.Add(acctName);
 
                         var acct = new AccountBase { Template = _websiteTemplate, Name = acctName, ParentID = importGroup.ID, Icon = "network" };
@@ -571,7 +568,7 @@ namespace PrideZa.Firefox
                         string url = urlField.Value;
                         try
                         {
-                            url = stripURL(new Uri(url), false);
+                            url = StripURL(new Uri(url), false);
                             if (url.Length <= 10) { continue; }
 
                             var usernameField = a.Fields.FirstOrDefault(f => f.Name == "Username");
@@ -616,7 +613,7 @@ namespace PrideZa.Firefox
 
                 _logger.Log(string.Format("      -[{0}]->", context.RemoteIP) + response, StatusMessage.StatusMessageType.Other);
 
-                context.Socket.Send(System.Text.Encoding.UTF8.GetBytes(response));
+                context.Socket.Send(Encoding.UTF8.GetBytes(response));
 
                 context.Socket.Close();
 
@@ -625,7 +622,7 @@ namespace PrideZa.Firefox
             catch (Exception ex) { _logger.Log("Socket error: " + ex.Message, true); }
         }
 
-        public static string stripURL(Uri url, bool makePretty)
+        public static string StripURL(Uri url, bool makePretty)
         {
             var ResponseBuilder = new StringBuilder();
 
@@ -641,7 +638,7 @@ namespace PrideZa.Firefox
                         int queryPosition = url.LocalPath.IndexOf("?");
                         string trimmed = queryPosition < 0 || queryPosition >= url.LocalPath.Length - 1
                             ? url.LocalPath : url.LocalPath.Substring(0, queryPosition);
-                        string fileName = System.IO.Path.GetFileName(trimmed);
+                        string fileName = Path.GetFileName(trimmed);
 
                         int index = fileName.LastIndexOf("/") + 1;
                         if (index == fileName.Length) { ResponseBuilder.Append(fileName); }
