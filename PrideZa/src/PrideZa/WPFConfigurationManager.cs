@@ -18,7 +18,7 @@ namespace PrideZa
 
         #endregion
 
-        #region PrideZa.ICoreConfiguration Members
+        #region PrideZa.IUIConfiguration Members
 
         public bool FirstRun
         {
@@ -36,7 +36,7 @@ namespace PrideZa
 
         #region PrideZa.DAL.IDalConfiguration Members
 
-        public PrideZa.DAL.IDbProvider Provider
+        public IDbProvider Provider
         {
             get;
             set;
@@ -61,28 +61,28 @@ namespace PrideZa
             if (Properties.Settings.Default.AutoOpenOnStartup)
             {
                 // If required, update DAL providergetter
-                bool isDefaultProvider = PrideZa.DAL.DalConfigurationManager.Provider.GetType() == typeof(PrideZa.DAL.NullDbProvider);
+                bool isDefaultProvider = DalConfigurationManager.Provider.GetType() == typeof(NullDbProvider);
                 // An active non-null provider is reused unless a rebuild is forced. Otherwise the
                 // provider is created from the saved settings.
-                if (isDefaultProvider == false && forceReinitializeProvider == false)
+                if (!isDefaultProvider && !forceReinitializeProvider)
                 {
-                    provider = PrideZa.DAL.DalConfigurationManager.Provider;
+                    provider = DalConfigurationManager.Provider;
                 }
                 else
                 {
                     // NOTE: if no enum is specified for the database type, assume SQLite PrideZa database
-                    PrideZa.Core.EncryptionProviders encryptionAlg;
+                    EncryptionProviders encryptionAlg;
                     // Parsing ignores case. An unreadable or missing setting falls back to no
                     // encryption rather than failing startup.
-                    try { encryptionAlg = (PrideZa.Core.EncryptionProviders)Enum.Parse(typeof(PrideZa.Core.EncryptionProviders), Properties.Settings.Default.EncryptionAlgorithm, true); }
-                    catch { encryptionAlg = PrideZa.Core.EncryptionProviders.None; }
+                    try { encryptionAlg = (EncryptionProviders)Enum.Parse(typeof(EncryptionProviders), Properties.Settings.Default.EncryptionAlgorithm, true); }
+                    catch { encryptionAlg = EncryptionProviders.None; }
 
-                    Core.Constants.DatabaseType databaseType;
+                    Constants.DatabaseType databaseType;
                     // An unreadable database mode falls back to the SQLite PrideZa database.
-                    try { databaseType = (Core.Constants.DatabaseType)Enum.Parse(typeof(Core.Constants.DatabaseType), Properties.Settings.Default.DatabaseMode, true); }
-                    catch { databaseType = Core.Constants.DatabaseType.SQLite; }
+                    try { databaseType = (Constants.DatabaseType)Enum.Parse(typeof(Constants.DatabaseType), Properties.Settings.Default.DatabaseMode, true); }
+                    catch { databaseType = Constants.DatabaseType.SQLite; }
 
-                    provider = PrideZa.DAL.DalConfigurationManager.GetProvider(Properties.Settings.Default.DatabaseConnectionString, databaseType, encryptionAlg, null);
+                    provider = DalConfigurationManager.GetProvider(Properties.Settings.Default.DatabaseConnectionString, databaseType, encryptionAlg, null);
                 }
             }
             else
@@ -101,13 +101,13 @@ namespace PrideZa
             // The same instance serves all three interfaces, so every layer sees the same
             // provider, first-run flag and language.
             UIConfigurationManager.Configure(config);
-            PrideZa.Core.CoreConfigurationManager.Configure(config);
-            PrideZa.DAL.DalConfigurationManager.Configure(config);
+            CoreConfigurationManager.Configure(config);
+            DalConfigurationManager.Configure(config);
 
             // Culture is read back from CoreConfigurationManager after Configure, so it reflects
             // the configured language. The CultureInfo constructor throws on a name it does not
             // recognise.
-            WPFLocalizeExtension.Engine.LocalizeDictionary.Instance.Culture = new System.Globalization.CultureInfo(PrideZa.Core.CoreConfigurationManager.Language);
+            WPFLocalizeExtension.Engine.LocalizeDictionary.Instance.Culture = new System.Globalization.CultureInfo(CoreConfigurationManager.Language);
         }
     }
 }

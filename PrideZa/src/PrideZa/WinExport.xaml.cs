@@ -18,11 +18,11 @@ namespace PrideZa
         /// Default is XML, so an export dialog opened without arguments starts on XML with
         /// encryption enabled.
         /// </summary>
-        public static DependencyProperty FileTypeProperty = DependencyProperty.Register("FileType", typeof(PrideZa.Core.Constants.DataType), typeof(WinExport), new PropertyMetadata(PrideZa.Core.Constants.DataType.XML));
+        public static DependencyProperty FileTypeProperty = DependencyProperty.Register("FileType", typeof(Constants.DataType), typeof(WinExport), new PropertyMetadata(Constants.DataType.XML));
 
-        public PrideZa.Core.Constants.DataType FileType
+        public Constants.DataType FileType
         {
-            get { return (PrideZa.Core.Constants.DataType)GetValue(FileTypeProperty); }
+            get { return (Constants.DataType)GetValue(FileTypeProperty); }
             set { SetValue(FileTypeProperty, value); }
         }
 
@@ -57,13 +57,13 @@ namespace PrideZa
             InitializeComponent();
             this.cboEncryption.ItemsSource = EnumBinder.EnumHelper.ToList<string>(typeof(EncryptionProviders));
 
-            var types = new Dictionary<PrideZa.Core.Constants.DataType, string>()
+            var types = new Dictionary<Constants.DataType, string>()
             {
-                { PrideZa.Core.Constants.DataType.XML, I18nUtils.GetString("Strings", "XmlFile") },
-                { PrideZa.Core.Constants.DataType.SQLite, I18nUtils.GetString("Strings", "SQLiteDatabase") },
-                { PrideZa.Core.Constants.DataType.Legacy, I18nUtils.GetString("Strings", "LegacyDatabase") },
-                { PrideZa.Core.Constants.DataType.CsvFile, I18nUtils.GetString("Strings", "CsvFile") },
-                { PrideZa.Core.Constants.DataType.HtmlFile, I18nUtils.GetString("Strings", "HtmlFile") }
+                { Constants.DataType.XML, I18nUtils.GetString("Strings", "XmlFile") },
+                { Constants.DataType.SQLite, I18nUtils.GetString("Strings", "SQLiteDatabase") },
+                { Constants.DataType.Legacy, I18nUtils.GetString("Strings", "LegacyDatabase") },
+                { Constants.DataType.CsvFile, I18nUtils.GetString("Strings", "CsvFile") },
+                { Constants.DataType.HtmlFile, I18nUtils.GetString("Strings", "HtmlFile") }
             };
             this.lstType.ItemsSource = types;
 
@@ -79,7 +79,7 @@ namespace PrideZa
                 I18nUtils.GetString("Strings", "HtmlFiles"));
         }
 
-        public WinExport(PrideZa.Core.Constants.DataType type, EncryptionProviders encryption) : this()
+        public WinExport(Constants.DataType type, EncryptionProviders encryption) : this()
         {
             this.FileType = type;
             this.EncryptionAlgorithm = encryption;
@@ -136,18 +136,18 @@ namespace PrideZa
             // gets Aes256.
             switch (FileType)
             {
-                case PrideZa.Core.Constants.DataType.XML:
-                case PrideZa.Core.Constants.DataType.SQLite:
+                case Constants.DataType.XML:
+                case Constants.DataType.SQLite:
                     this.cboEncryption.IsEnabled = true;
                     break;
-                case PrideZa.Core.Constants.DataType.HtmlFile:
-                case PrideZa.Core.Constants.DataType.CsvFile:
+                case Constants.DataType.HtmlFile:
+                case Constants.DataType.CsvFile:
                     // EncryptionAlgorithm is set before the combo is disabled, and the password
                     // box follows its IsEnabled through the binding.
                     this.EncryptionAlgorithm = EncryptionProviders.None;
                     this.cboEncryption.IsEnabled = false;
                     break;
-                case PrideZa.Core.Constants.DataType.Legacy:
+                case Constants.DataType.Legacy:
                     this.EncryptionAlgorithm = EncryptionProviders.Aes256;
                     this.cboEncryption.IsEnabled = false;
                     break;
@@ -181,23 +181,23 @@ namespace PrideZa
 
             switch (FileType)
             {
-                case PrideZa.Core.Constants.DataType.SQLite:
+                case Constants.DataType.SQLite:
                     this.filenameChooser.DefaultExtension = ".lce";
                     this.filenameChooser.FilterIndex = 3;
                     break;
-                case PrideZa.Core.Constants.DataType.Legacy:
+                case Constants.DataType.Legacy:
                     this.filenameChooser.DefaultExtension = ".lce";
                     this.filenameChooser.FilterIndex = 4;
                     break;
-                case PrideZa.Core.Constants.DataType.CsvFile:
+                case Constants.DataType.CsvFile:
                     this.filenameChooser.DefaultExtension = ".csv";
                     this.filenameChooser.FilterIndex = 5;
                     break;
-                case PrideZa.Core.Constants.DataType.HtmlFile:
+                case Constants.DataType.HtmlFile:
                     this.filenameChooser.DefaultExtension = ".html";
                     this.filenameChooser.FilterIndex = 6;
                     break;
-                case PrideZa.Core.Constants.DataType.XML:
+                case Constants.DataType.XML:
                 default:
                     this.filenameChooser.FilterIndex = 2;
                     // XML uses the .xml extension only when unencrypted. Encrypted XML is saved as
