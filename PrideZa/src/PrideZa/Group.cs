@@ -47,7 +47,7 @@ namespace PrideZa {
 		/// types are kept.
 		/// </summary>
 		public override IGroup Clone() {
-			var obj = new Group
+			var clone = new Group
 			{
 				ID = this.ID,
 				Name = this.Name,
@@ -57,12 +57,12 @@ namespace PrideZa {
 			};
 
 			foreach (var g in Groups)
-				obj.Groups.Add(g.Clone());
+				clone.Groups.Add(g.Clone());
 
 			foreach (var a in Accounts)
-				obj.Accounts.Add(a.Clone());
+				clone.Accounts.Add(a.Clone());
 
-			return obj;
+			return clone;
 		}
 		#region INotifyPropertyChanged Members
 

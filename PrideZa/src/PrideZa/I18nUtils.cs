@@ -45,7 +45,7 @@ namespace PrideZa
 
                 // Only the first five arguments are used, and any beyond that are ignored. For
                 // example, six arguments fill segments 1 to 5 and drop the sixth.
-                var fCount = System.Linq.Enumerable.Count(formatArguments);
+                var fCount = formatArguments.Length;
                 if (fCount > 0)
                 {
                     loc.FormatSegment1 = formatArguments[0];

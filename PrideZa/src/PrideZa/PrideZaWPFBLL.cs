@@ -59,8 +59,7 @@ namespace PrideZa {
                 fixed(char* passwordChars = password) {
                     // The SecureString copies the characters, so the pin only needs to last until
                     // this constructor returns.
-                    SecureString secure = new SecureString(passwordChars, password.Length);
-                    return secure;
+                    return new SecureString(passwordChars, password.Length);
                 }
             }
         }
@@ -75,7 +74,7 @@ namespace PrideZa {
             String[] arguments = GenerateDescriptor(provider);
             // Any existing file at path is overwritten. Each line, including the last, ends with
             // the platform newline.
-            System.IO.File.WriteAllLines(path, arguments, Encoding.UTF8);
+            File.WriteAllLines(path, arguments, Encoding.UTF8);
         }
 
         /// <summary>
@@ -113,13 +112,12 @@ namespace PrideZa {
             // The output always has exactly four lines. The database arguments are joined with
             // "\n" into one array element, so a network database's six settings come out as six
             // physical lines once written. An unknown provider type yields an empty second line.
-            String[] output = new String[] {
+            return new String[] {
                 "prideza db",
                 String.Join("\n", dbArguments),
                 String.Format("-mode={0}", dbMode),
                 String.Format("-encryption={0}", encString)
             };
-            return output;
         }
 
         /// <summary>
@@ -283,7 +281,7 @@ namespace PrideZa {
             heading.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(0, GridUnitType.Auto) });
 
             Image icon = new Image() {
-                Source = converter.Convert(@group.Icon, typeof(ImageSource), 64, null) as ImageSource,
+                Source = converter.Convert(group.Icon, typeof(ImageSource), 64, null) as ImageSource,
                 Margin = new Thickness(1, 1, 6, 1),
                 Width = 32,
                 Height = 32,
@@ -296,7 +294,7 @@ namespace PrideZa {
 
             TextBlock title = new TextBlock() {
                 FontSize = 24,
-                Text = @group.Name,
+                Text = group.Name,
                 VerticalAlignment = VerticalAlignment.Center
             };
             Grid.SetRow(title, 0);
@@ -334,7 +332,7 @@ namespace PrideZa {
             // missing or is not a DataTemplate, the as-cast gives null and the group is shown with
             // default content presentation.
             container.ContentTemplate = Application.Current.Resources["GroupTilesTemplate"] as DataTemplate;
-            container.Content = @group;
+            container.Content = group;
 
             document.Blocks.Add(new BlockUIContainer(container));
         }

@@ -81,9 +81,8 @@ namespace PrideZa
 
         public static ListBoxItem GetElementFromPoint(ListBox box, System.Windows.Point point)
         {
-            DependencyObject obj = VisualTreeHelper.HitTest(box, point).VisualHit;
-            DependencyObject obj1 = GetParentOfType(obj, typeof(ListBoxItem));
-            return obj1 as ListBoxItem;
+            DependencyObject hit = VisualTreeHelper.HitTest(box, point).VisualHit;
+            return GetParentOfType(hit, typeof(ListBoxItem)) as ListBoxItem;
 
         }
 
@@ -154,11 +153,10 @@ namespace PrideZa
 
             //use a paginator wrapper that allows us to give it a custom page size
             //that will be used to paginate the document content
-            DocumentPaginatorWrapper wrapper = new DocumentPaginatorWrapper(
+            return new DocumentPaginatorWrapper(
                 idpSource.DocumentPaginator,
                 pageSize,
                 new Size(2, 2));
-            return wrapper;
 
         }
 

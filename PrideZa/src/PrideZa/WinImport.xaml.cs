@@ -134,7 +134,6 @@ namespace PrideZa
 
 		private void lstType_SelectionChanged(object sender, SelectionChangedEventArgs e)
 		{
-			Constants.DataType curType = FileType;
 			// Every type change resets encryption to None and disables the encryption box,
 			// whatever type was picked.
 			EncryptionAlgorithm = EncryptionProviders.None;

@@ -288,7 +288,7 @@ namespace PrideZa
         {
             // GetTempFileName creates an empty file, which is why it is opened with FileMode.Open
             // rather than created.
-            System.IO.FileInfo info = new System.IO.FileInfo(System.IO.Path.GetTempFileName());
+            FileInfo info = new FileInfo(System.IO.Path.GetTempFileName());
             CEFileInfo remoteInfo = new CEFileInfo(_man.Devices[0], remotePath);
             FileStream localStream = null;
             CEFileStream remoteStream = null;
@@ -387,7 +387,7 @@ namespace PrideZa
                     {
                         using (CEFileStream source = remote.Open(CEFileAccess.Read, CEFileMode.OpenExisting, CEFileShare.None))
                         {
-                            System.IO.FileInfo local = new System.IO.FileInfo(System.IO.Path.Combine(localDirectory, remote.Name));
+                            FileInfo local = new FileInfo(System.IO.Path.Combine(localDirectory, remote.Name));
                             using (FileStream dest = local.Create())
                             {
                                 _logger.Log(I18nUtils.GetString("DeviceSync", "CopiedFromDeviceFmt", remote.Name, local.FullName), StatusMessage.StatusMessageType.Success);
