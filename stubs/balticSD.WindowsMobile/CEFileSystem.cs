@@ -1,4 +1,4 @@
-// Stand-in for the balticSD.WindowsMobile.IO file access of the device link (a device): no device
+// Stand-in for the balticSD.WindowsMobile.IO file access of the device link: no device
 // is ever connected here, so these members hold no storage and are never reached with a device.
 using System;
 using System.IO;
