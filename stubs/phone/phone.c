@@ -1,5 +1,5 @@
 /*
- * Stand-in for the phone's phone.dll (a device: the Windows Mobile dialler).
+ * Stand-in for the phone's phone.dll, the Windows Mobile dialler.
  * PhoneMakeCall "dials" by writing the number it was given to standard output.
  * Built into libphone.so next to PrideZa.Mobile.exe; PrideZa.Mobile.exe.config maps phone.dll to it.
  */
