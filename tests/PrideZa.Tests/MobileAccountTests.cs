@@ -14,7 +14,7 @@ using static PrideZa.Tests.MobileTests;
 
 namespace PrideZa.Tests
 {
-    // The phone app's account jobs, driven through FrmMain's own handlers; the modal dialogs they
+    // The phone app's account handling, driven through FrmMain's own handlers; the modal dialogs they
     // open are answered in turn by MobileTests.Drive.
     [Collection("DalConfigurationManager")]
     public class MobileAccountTests : IDisposable

@@ -416,7 +416,7 @@ namespace PrideZa.Tests
 
         /// <summary>
         /// Runs act; each modal dialog that opens meanwhile is handed to the next step. After a
-        /// failed step, or past the last step, every dialog is cancelled, so a broken job cannot
+        /// failed step, or past the last step, every dialog is cancelled, so a broken test cannot
         /// hang the run.
         /// </summary>
         internal static void Drive(Action act, params Action<Form>[] steps)
